@@ -1,0 +1,9 @@
+namespace IndieEngine
+{
+	/// <summary>
+	/// Declared internal and holds no members.
+	/// </summary>
+	class DebugTools
+	{
+	}
+}
