@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using IndieEngine.Components;
-using IndieEngine.Components.D3;
 
 namespace IndieEngine
 {

@@ -17,6 +17,7 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Reflection;
 
 using Microsoft.Xna.Framework.Input;
+using ButtonState = Microsoft.Xna.Framework.Input.ButtonState;
 
 using System.Xml;
 
@@ -587,10 +588,11 @@ namespace IndieEngine
                 string imageFullPath = openFileDialog1.FileName;
                 string imageName = Path.GetFileNameWithoutExtension(imageFullPath);
                 
-                // This builds the content-relative asset name, so ...\Content\Sprites\hero.png
-                // becomes Sprites\hero. The path must contain \Content\, and the search is
-                // case-sensitive.
-                string texturePath = openFileDialog1.FileName.Substring(imageFullPath.IndexOf("\\Content\\") + "\\Content\\".Length);
+                // This builds the content-relative asset name with the host's directory separator,
+                // so .../Content/Sprites/hero.png becomes Sprites/hero. The path must contain a
+                // Content folder, and the search is case-sensitive.
+                string contentFolder = Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar;
+                string texturePath = openFileDialog1.FileName.Substring(imageFullPath.IndexOf(contentFolder) + contentFolder.Length);
                 texturePath = texturePath.Substring(0,texturePath.Length-".png".Length);
                 
                 Texture2D texture = null;

@@ -81,6 +81,33 @@ namespace IndieEngine
 			this.enabled = this.willBeEnabled;
 		}
 
+		/// <summary>
+		/// Throws, naming this component and the type, when the owner holds no component of a type listed
+		/// in requiredComponents (a subclass of the type counts).
+		/// </summary>
+		public void CheckRequiredComponents()
+		{
+			if (this.requiredComponents == null)
+			{
+				return;
+			}
+
+			foreach (Type type in this.requiredComponents)
+			{
+				bool found = false;
+				GameObjectComponent component;
+				for (int i = 0; !found && (component = this.owner.FindComponentByType<GameObjectComponent>(i)) != null; i++)
+				{
+					found = type.IsInstanceOfType(component);
+				}
+
+				if (!found)
+				{
+					throw new Exception("Component " + this.GetType().Name + " requires a " + type.Name + " on its owner");
+				}
+			}
+		}
+
 		public virtual void Clear()
 		{
 		}

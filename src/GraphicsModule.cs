@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using IndieEngine.Entities;
 using Microsoft.Xna.Framework.Input;
-using IndieEngine.Serializer;
-using IndieEngine.Debug;
 using IndieEngine.Components;
 
 namespace IndieEngine
@@ -73,7 +70,7 @@ namespace IndieEngine
         public Vector2 D2CameraOffset { get; set; }
         /// <summary>
         /// Switching on copies the active camera's pose and field of view, so the view does not
-        /// jump. Setting false does nothing, and IndexOf gives -1 if freeCamera was never added.
+        /// jump. Setting false does nothing.
         /// </summary>
         public bool IsFreeCameraActive
         {
@@ -107,6 +104,8 @@ namespace IndieEngine
             graphics.PreferredBackBufferHeight = 720;
             graphics.SynchronizeWithVerticalRetrace = true;
             freeCamera = new Camera();
+            // The free camera is camera 0, the default that Clear keeps.
+            cameras.Add(freeCamera);
         }
 
         public void AddCamera(Camera camera)

@@ -97,15 +97,15 @@ namespace IndieEngine
             // Each action is declared first, then its bindings are added.
             Controller.DeclareGameAction(JoinGameActionID);
 
-            Controller.AddControlEntry(JoinGameActionID, (int)Keys.P);
+            Controller.AddControlEntry(JoinGameActionID, (int)Controller.ControlKey.Keyboard + (int)Keys.P);
             Controller.AddControlEntry(JoinGameActionID, 0);
-            Controller.AddControlEntry(JoinGameActionID, (int)Keys.Enter);
+            Controller.AddControlEntry(JoinGameActionID, (int)Controller.ControlKey.Keyboard + (int)Keys.Enter);
 
             Controller.DeclareGameAction(PauseGameActionID);
 
-            Controller.AddControlEntry(PauseGameActionID, (int)Keys.K);
+            Controller.AddControlEntry(PauseGameActionID, (int)Controller.ControlKey.Keyboard + (int)Keys.K);
             // Enter is bound to both join and pause.
-            Controller.AddControlEntry(PauseGameActionID, (int)Keys.Enter);
+            Controller.AddControlEntry(PauseGameActionID, (int)Controller.ControlKey.Keyboard + (int)Keys.Enter);
 
             if (PlatformModule.IsPC)
             {
@@ -322,6 +322,9 @@ namespace IndieEngine
                 }
             }
 
+            // Keys 1 to 6 tune the bloom settings, down while LeftShift is held.
+            applyBloomDebug();
+
             // Stored last so the next frame's edge tests see this frame's pad.
             previousGamePadState[(int)mainPlayerIndex] = gamePadState;
         }
@@ -415,6 +418,13 @@ namespace IndieEngine
         {
             foreach (Controller controller in controllers)
             {
+                // On PC every binding is in the keyboard table, which only the keyboard controller
+                // reads; the pad table a pad controller reads is empty there.
+                if (PlatformModule.IsPC && controller.GetControllerType != Controller.ControllerType.Keyboard)
+                {
+                    continue;
+                }
+
                 if (controller.getBool(JoinGameActionID, true))
                 {
                     return controller;

@@ -109,9 +109,9 @@ namespace IndieEngine.Components {
         public override void PreUpdate() {
             base.PreUpdate();
 			
-			// Registration as a UI drawable happens on the first PreUpdate, for every component,
-			// including game components that were also added as game drawables.
-			if (!AddedToGraphicsModule) {
+			// A UI component registers as a UI drawable on its first PreUpdate; a game component
+			// was already added as a game drawable when it was constructed.
+			if (!AddedToGraphicsModule && isUIComponent) {
 				GraphicsModule.Get.AddDrawableUI2D(this);
 				AddedToGraphicsModule = true;
 			}

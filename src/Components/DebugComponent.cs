@@ -297,6 +297,7 @@ namespace IndieEngine.Components
                 {
                     names.Text.Append("     Total time:\n");
                     values.Text.Concat((float)totalTime);
+                    values.Text.Append("\n");
                 }
 
                 // Load as a fraction of the target frame time. Example: 20 ms against a 16.67 ms

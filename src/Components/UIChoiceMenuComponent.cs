@@ -48,7 +48,7 @@ namespace IndieEngine.Components
             // -110.
             newOption.Position = options.Count * new Vector2(0, OptionHeight) + new Vector2(0, -310);
             AddToTraversionList(newOption);
-            newOption.AddOnKeyPressedAction(InputBindingEnums.AcceptSelection, acceptAction);
+            newOption.AddOnKeyPressedAction((int)MenuGameActionID.Accept, acceptAction);
             // The option's index is baked into the action name, and ProcessAction parses it back
             // to pick the tooltip text, so options and tooltipTexts must stay index-aligned.
             newOption.OnSelectAction = "selected_option_" + options.Count;

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
 using System.Collections.Generic;
 using IndieEngine.Components.D2;
 
@@ -74,30 +75,26 @@ namespace IndieEngine.Components {
         public static new void LoadContent() {
 #endif
             Controller.DeclareGameAction((int)MenuGameActionID.MoveX);
-            Controller.AddControlEntry(     (int)MenuGameActionID.MoveX, (int)Buttons.DPadRight);
-            Controller.AddControlEntry((int)MenuGameActionID.MoveX, (int)Buttons.DPadLeft);
-            Controller.AddControlEntry((int)MenuGameActionID.MoveX, (int)Keys.Right);
-            Controller.AddControlEntry((int)MenuGameActionID.MoveX, (int)Keys.Left);
+            Controller.AddControlEntry(     (int)MenuGameActionID.MoveX, (int)Controller.ControlKey.PadDirectionalAxisX);
+            Controller.AddControlEntry((int)MenuGameActionID.MoveX, (int)Controller.ControlKey.KeyboardArrowsLeftRight);
 
 
             Controller.DeclareGameAction((int)MenuGameActionID.MoveY);
-            Controller.AddControlEntry( (int)MenuGameActionID.MoveY, (int)Buttons.DPadUp);
-            Controller.AddControlEntry( (int)MenuGameActionID.MoveY, (int)Buttons.DPadDown);
-			Controller.AddControlEntry((int)MenuGameActionID.MoveY, (int)Keys.Up);
-			Controller.AddControlEntry((int)MenuGameActionID.MoveY, (int)Keys.Down);
+            Controller.AddControlEntry( (int)MenuGameActionID.MoveY, (int)Controller.ControlKey.PadDirectionalAxisY);
+			Controller.AddControlEntry((int)MenuGameActionID.MoveY, (int)Controller.ControlKey.KeyboardArrowsUpDown);
 
             Controller.DeclareGameAction((int)MenuGameActionID.Accept);
-            Controller.AddControlEntry( (int)MenuGameActionID.Accept, (int)Buttons.A);
-			Controller.AddControlEntry((int)MenuGameActionID.Accept, (int)Keys.Enter);
-			Controller.AddControlEntry((int)MenuGameActionID.Accept, (int)Keys.Space);
+            Controller.AddControlEntry( (int)MenuGameActionID.Accept, (int)Controller.ControlKey.PadA);
+			Controller.AddControlEntry((int)MenuGameActionID.Accept, (int)Controller.ControlKey.Keyboard + (int)Keys.Enter);
+			Controller.AddControlEntry((int)MenuGameActionID.Accept, (int)Controller.ControlKey.Keyboard + (int)Keys.Space);
 
             Controller.DeclareGameAction((int)MenuGameActionID.Back);
-            Controller.AddControlEntry((int)MenuGameActionID.Back, (int)Buttons.B);
-            Controller.AddControlEntry((int)MenuGameActionID.Back, (int)Keys.Escape);
+            Controller.AddControlEntry((int)MenuGameActionID.Back, (int)Controller.ControlKey.PadB);
+            Controller.AddControlEntry((int)MenuGameActionID.Back, (int)Controller.ControlKey.Keyboard + (int)Keys.Escape);
 
             Controller.DeclareGameAction((int)MenuGameActionID.Buy);
-            Controller.AddControlEntry((int)MenuGameActionID.Buy, (int)Keys.Enter);
-            Controller.AddControlEntry( (int)MenuGameActionID.Buy, (int)Buttons.Y);
+            Controller.AddControlEntry((int)MenuGameActionID.Buy, (int)Controller.ControlKey.Keyboard + (int)Keys.Enter);
+            Controller.AddControlEntry( (int)MenuGameActionID.Buy, (int)Controller.ControlKey.PadY);
         }
 
         public enum MenuGameActionID
@@ -176,7 +173,7 @@ namespace IndieEngine.Components {
 					if (InputModule.Get.MouseControl.WasMouseMoved && hoverSelectionEnabled) {
 						IsHoveringItem = false;
 						for (int i = 0; i < traversionList.Count; i++) {
-							if (traversionList[i].IsInside(InputModule.Get.MouseControl.MousePosition) && !traversionList[i].IsHidden) {
+							if (traversionList[i].IsInside(InputModule.Get.MouseControl.MousePosition, 0) && !traversionList[i].IsHidden) {
 		                        if (i != selectedItem)
 		                            moveDelta = i - selectedItem;
 		                            

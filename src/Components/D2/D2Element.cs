@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using IndieEngine.Serializer;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using IndieEngine.Entities;
 using Microsoft.Xna.Framework.Storage;
 
 namespace IndieEngine.Components.D2

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IndieEngine.Entities;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

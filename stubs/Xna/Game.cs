@@ -1,0 +1,308 @@
+// Stand-in for XNA 4.0 on this host: the game loop. Run opens a plain Windows Forms window of the back
+// buffer's size, pumps its events, ticks Update and Draw every TargetElapsedTime and shows the back buffer
+// after each Draw. RunOneFrame ticks once without a window.
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using ButtonState = Microsoft.Xna.Framework.Input.ButtonState;
+
+namespace Microsoft.Xna.Framework
+{
+    public class Game : IDisposable
+    {
+        internal GraphicsDeviceManager graphicsDeviceManager;
+        private GameWindowForm window;
+        private bool started;
+        private bool exitRequested;
+        private TimeSpan totalGameTime;
+
+        public Game()
+        {
+            Content = new ContentManager();
+            TargetElapsedTime = TimeSpan.FromTicks(166667);
+        }
+
+        public ContentManager Content { get; set; }
+
+        public TimeSpan TargetElapsedTime { get; set; }
+
+        /// <summary>
+        /// True while the game window has the focus.
+        /// </summary>
+        public bool IsActive { get; internal set; }
+
+        public GraphicsDevice GraphicsDevice
+        {
+            get { return graphicsDeviceManager.GraphicsDevice; }
+        }
+
+        public void Run()
+        {
+            window = new GameWindowForm(this, graphicsDeviceManager.PreferredBackBufferWidth, graphicsDeviceManager.PreferredBackBufferHeight);
+            window.Show();
+            Start();
+
+            // The window's events are pumped straight after each frame is shown: under Mono, pumping them
+            // after a pause instead blocks for about a frame.
+            Stopwatch clock = Stopwatch.StartNew();
+            TimeSpan nextTick = TimeSpan.Zero;
+            Application.DoEvents();
+            while (!exitRequested)
+            {
+                TimeSpan wait = nextTick - clock.Elapsed;
+                if (wait > TimeSpan.Zero)
+                {
+                    Thread.Sleep(wait);
+                }
+
+                // A late frame is not caught up with: the next one is due a full step after this one.
+                nextTick = TimeSpan.FromTicks(Math.Max(nextTick.Ticks, clock.Elapsed.Ticks) + TargetElapsedTime.Ticks);
+                Tick();
+                window.Present(GraphicsDevice.BackBuffer);
+                Application.DoEvents();
+            }
+
+            OnExiting(this, EventArgs.Empty);
+            UnloadContent();
+            window.Dispose();
+        }
+
+        public void RunOneFrame()
+        {
+            if (!started)
+            {
+                Start();
+            }
+
+            Tick();
+        }
+
+        public void Exit()
+        {
+            exitRequested = true;
+        }
+
+        public void Dispose()
+        {
+            if (window != null)
+            {
+                window.Dispose();
+            }
+        }
+
+        protected virtual void Initialize()
+        {
+            LoadContent();
+        }
+
+        protected virtual void LoadContent()
+        {
+        }
+
+        protected virtual void UnloadContent()
+        {
+        }
+
+        protected virtual void Update(GameTime gameTime)
+        {
+        }
+
+        protected virtual void Draw(GameTime gameTime)
+        {
+        }
+
+        protected virtual void OnExiting(object sender, EventArgs args)
+        {
+        }
+
+        private void Start()
+        {
+            started = true;
+            graphicsDeviceManager.CreateDevice();
+            Initialize();
+        }
+
+        private void Tick()
+        {
+            totalGameTime += TargetElapsedTime;
+            GameTime gameTime = new GameTime(totalGameTime, TargetElapsedTime);
+            Update(gameTime);
+            Draw(gameTime);
+        }
+    }
+
+    public class GameTime
+    {
+        public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+        {
+            TotalGameTime = totalGameTime;
+            ElapsedGameTime = elapsedGameTime;
+        }
+
+        public TimeSpan TotalGameTime { get; private set; }
+
+        public TimeSpan ElapsedGameTime { get; private set; }
+    }
+
+    public class GraphicsDeviceManager
+    {
+        public GraphicsDeviceManager(Game game)
+        {
+            game.graphicsDeviceManager = this;
+            PreferredBackBufferWidth = 800;
+            PreferredBackBufferHeight = 480;
+        }
+
+        public int PreferredBackBufferWidth { get; set; }
+
+        public int PreferredBackBufferHeight { get; set; }
+
+        /// <summary>
+        /// Frames are paced by the game's clock here, so this changes nothing.
+        /// </summary>
+        public bool SynchronizeWithVerticalRetrace { get; set; }
+
+        public GraphicsDevice GraphicsDevice { get; private set; }
+
+        internal void CreateDevice()
+        {
+            GraphicsDevice = new GraphicsDevice(PreferredBackBufferWidth, PreferredBackBufferHeight);
+        }
+    }
+
+    /// <summary>
+    /// The game window: shows the back buffer, feeds Keyboard and Mouse, and tells the game when it has the
+    /// focus and when it is closed.
+    /// </summary>
+    internal class GameWindowForm : Form
+    {
+        private Game game;
+        private System.Drawing.Bitmap shown;
+        private MouseButtons heldButtons;
+
+        public GameWindowForm(Game game, int width, int height)
+        {
+            this.game = game;
+            Text = AppDomain.CurrentDomain.FriendlyName;
+            ClientSize = new System.Drawing.Size(width, height);
+            FormBorderStyle = FormBorderStyle.FixedSingle;
+            MaximizeBox = false;
+            KeyPreview = true;
+            Mouse.Window = this;
+        }
+
+        public void Present(System.Drawing.Bitmap backBuffer)
+        {
+            shown = backBuffer;
+            using (System.Drawing.Graphics graphics = CreateGraphics())
+            {
+                graphics.DrawImageUnscaled(backBuffer, 0, 0);
+            }
+        }
+
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            if (shown != null)
+            {
+                e.Graphics.DrawImageUnscaled(shown, 0, 0);
+            }
+        }
+
+        protected override bool IsInputKey(System.Windows.Forms.Keys keyData)
+        {
+            return true;
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            Keyboard.State = Keyboard.State.With(ToXna(e.KeyCode), true);
+            e.Handled = true;
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            Keyboard.State = Keyboard.State.With(ToXna(e.KeyCode), false);
+            e.Handled = true;
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            SetMouse(e.X, e.Y, 0);
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            heldButtons |= e.Button;
+            SetMouse(e.X, e.Y, 0);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            heldButtons &= ~e.Button;
+            SetMouse(e.X, e.Y, 0);
+        }
+
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            SetMouse(e.X, e.Y, e.Delta);
+        }
+
+        protected override void OnActivated(EventArgs e)
+        {
+            base.OnActivated(e);
+            game.IsActive = true;
+        }
+
+        protected override void OnDeactivate(EventArgs e)
+        {
+            base.OnDeactivate(e);
+            game.IsActive = false;
+            Keyboard.State = new KeyboardState();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            base.OnFormClosed(e);
+            game.Exit();
+        }
+
+        /// <summary>
+        /// XNA's key values are the Windows key codes; Windows Forms reports either Shift, Control or Alt
+        /// key as one code, which XNA calls the left one.
+        /// </summary>
+        private static Input.Keys ToXna(System.Windows.Forms.Keys key)
+        {
+            switch (key)
+            {
+                case System.Windows.Forms.Keys.ShiftKey:
+                    return Input.Keys.LeftShift;
+                case System.Windows.Forms.Keys.ControlKey:
+                    return Input.Keys.LeftControl;
+                case System.Windows.Forms.Keys.Menu:
+                    return Input.Keys.LeftAlt;
+            }
+
+            return (Input.Keys)(int)key;
+        }
+
+        private void SetMouse(int x, int y, int wheelDelta)
+        {
+            Mouse.State = new MouseState(x, y, Mouse.State.ScrollWheelValue + wheelDelta,
+                Pressed(MouseButtons.Left), Pressed(MouseButtons.Middle), Pressed(MouseButtons.Right),
+                Pressed(MouseButtons.XButton1), Pressed(MouseButtons.XButton2));
+        }
+
+        private ButtonState Pressed(MouseButtons button)
+        {
+            return (heldButtons & button) != 0 ? ButtonState.Pressed : ButtonState.Released;
+        }
+    }
+}
