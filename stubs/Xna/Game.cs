@@ -1,6 +1,6 @@
 // Stand-in for XNA 4.0 on this host: the game loop. Run opens a plain Windows Forms window of the back
-// buffer's size, pumps its events, ticks Update and Draw every TargetElapsedTime and shows the back buffer
-// after each Draw. RunOneFrame ticks once without a window.
+// buffer's size, pumps its events, ticks Update every TargetElapsedTime and Draw after it, and shows the back
+// buffer after each Draw. RunOneFrame updates and draws once without a window.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -18,7 +18,9 @@ namespace Microsoft.Xna.Framework
         private GameWindowForm window;
         private bool started;
         private bool exitRequested;
-        private TimeSpan totalGameTime;
+        private const int MaxUpdatesPerDraw = 5;
+
+        private GameTime gameTime = new GameTime(TimeSpan.Zero, TimeSpan.Zero);
 
         public Game()
         {
@@ -59,9 +61,23 @@ namespace Microsoft.Xna.Framework
                     Thread.Sleep(wait);
                 }
 
-                // A late frame is not caught up with: the next one is due a full step after this one.
-                nextTick = TimeSpan.FromTicks(Math.Max(nextTick.Ticks, clock.Elapsed.Ticks) + TargetElapsedTime.Ticks);
-                Tick();
+                // As in XNA, a game that falls behind catches up with more updates before it draws, so game
+                // time keeps pace with the clock; past MaxUpdatesPerDraw it lets the lag go.
+                int updates = 0;
+                do
+                {
+                    UpdateOneStep();
+                    nextTick += TargetElapsedTime;
+                    updates++;
+                }
+                while (clock.Elapsed >= nextTick && updates < MaxUpdatesPerDraw && !exitRequested);
+
+                if (clock.Elapsed >= nextTick)
+                {
+                    nextTick = clock.Elapsed;
+                }
+
+                Draw(gameTime);
                 window.Present(GraphicsDevice.BackBuffer);
                 Application.DoEvents();
             }
@@ -78,7 +94,8 @@ namespace Microsoft.Xna.Framework
                 Start();
             }
 
-            Tick();
+            UpdateOneStep();
+            Draw(gameTime);
         }
 
         public void Exit()
@@ -126,12 +143,10 @@ namespace Microsoft.Xna.Framework
             Initialize();
         }
 
-        private void Tick()
+        private void UpdateOneStep()
         {
-            totalGameTime += TargetElapsedTime;
-            GameTime gameTime = new GameTime(totalGameTime, TargetElapsedTime);
+            gameTime = new GameTime(gameTime.TotalGameTime + TargetElapsedTime, TargetElapsedTime);
             Update(gameTime);
-            Draw(gameTime);
         }
     }
 
@@ -238,8 +253,12 @@ namespace Microsoft.Xna.Framework
             SetMouse(e.X, e.Y, 0);
         }
 
+        /// <summary>
+        /// A click takes the focus, as a window manager would give it (there may be none).
+        /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            Focus();
             heldButtons |= e.Button;
             SetMouse(e.X, e.Y, 0);
         }
@@ -255,15 +274,16 @@ namespace Microsoft.Xna.Framework
             SetMouse(e.X, e.Y, e.Delta);
         }
 
-        protected override void OnActivated(EventArgs e)
+        // Focus rather than activation: without a window manager, Mono never activates a form.
+        protected override void OnGotFocus(EventArgs e)
         {
-            base.OnActivated(e);
+            base.OnGotFocus(e);
             game.IsActive = true;
         }
 
-        protected override void OnDeactivate(EventArgs e)
+        protected override void OnLostFocus(EventArgs e)
         {
-            base.OnDeactivate(e);
+            base.OnLostFocus(e);
             game.IsActive = false;
             Keyboard.State = new KeyboardState();
         }

@@ -82,23 +82,27 @@ namespace Microsoft.Xna.Framework.Graphics
             if (color == Color.White)
             {
                 graphics.DrawImage(texture.Bitmap, destination, source.X, source.Y, source.Width, source.Height, System.Drawing.GraphicsUnit.Pixel);
-            }
-            else
-            {
-                using (ImageAttributes attributes = new ImageAttributes())
-                {
-                    Vector4 tint = Straight(color).ToVector4();
-                    ColorMatrix matrix = new ColorMatrix();
-                    matrix.Matrix00 = tint.X;
-                    matrix.Matrix11 = tint.Y;
-                    matrix.Matrix22 = tint.Z;
-                    matrix.Matrix33 = tint.W;
-                    attributes.SetColorMatrix(matrix);
-                    graphics.DrawImage(texture.Bitmap, destination, source.X, source.Y, source.Width, source.Height, System.Drawing.GraphicsUnit.Pixel, attributes);
-                }
+                return;
             }
 
-            graphics.ResetTransform();
+            // The source is tinted at its own size first, which costs far less than tinting while scaling.
+            using (System.Drawing.Bitmap tinted = new System.Drawing.Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb))
+            using (ImageAttributes attributes = new ImageAttributes())
+            {
+                Vector4 tint = Straight(color).ToVector4();
+                ColorMatrix matrix = new ColorMatrix();
+                matrix.Matrix00 = tint.X;
+                matrix.Matrix11 = tint.Y;
+                matrix.Matrix22 = tint.Z;
+                matrix.Matrix33 = tint.W;
+                attributes.SetColorMatrix(matrix);
+                using (System.Drawing.Graphics tintGraphics = System.Drawing.Graphics.FromImage(tinted))
+                {
+                    tintGraphics.DrawImage(texture.Bitmap, destination, source.X, source.Y, source.Width, source.Height, System.Drawing.GraphicsUnit.Pixel, attributes);
+                }
+
+                graphics.DrawImage(tinted, destination);
+            }
         }
 
         public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
@@ -113,8 +117,9 @@ namespace Microsoft.Xna.Framework.Graphics
             graphics.RotateTransform(MathHelper.ToDegrees(rotation));
             graphics.ScaleTransform(scale.X, scale.Y);
             graphics.TranslateTransform(-origin.X, -origin.Y);
+            graphics.InterpolationMode = InterpolationMode.Bilinear;
             spriteFont.Draw(graphics, text, Straight(color));
-            graphics.ResetTransform();
+            graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
         }
 
         private static Color Straight(Color premultiplied)

@@ -1,10 +1,13 @@
 // Stand-in for XNA 4.0 on this host: a font built with System.Drawing from an XNA font description
 // (.spritefont). Each glyph's cell is the character's measured width plus a quarter of the font size on each
 // side, the padding a built XNA font has; the pen moves by the cell plus Spacing, and down by LineSpacing.
+// As in XNA, the glyphs are drawn once, when the font is built, and text is drawn from those pictures: the
+// text renderer under System.Drawing here is not safe to use from the game's and the editor's threads at once.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -14,27 +17,32 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public class SpriteFont
     {
-        private Font font;
-        private float padding;
         private Dictionary<char, float> cellWidths = new Dictionary<char, float>();
-        private StringFormat format;
+        // White glyphs on transparent, each its cell wide.
+        private Dictionary<char, Bitmap> glyphs = new Dictionary<char, Bitmap>();
 
         private SpriteFont(Font font, IEnumerable<char> characters)
         {
-            this.font = font;
-            padding = font.Size / 4;
-            format = (StringFormat)StringFormat.GenericTypographic.Clone();
+            float padding = font.Size / 4;
+            StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone();
             format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
 
             using (Bitmap bitmap = new Bitmap(1, 1))
             using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
             {
+                LineSpacing = (int)Math.Ceiling(font.GetHeight(graphics));
                 foreach (char c in characters)
                 {
                     cellWidths[c] = graphics.MeasureString(c.ToString(), font, PointF.Empty, format).Width + 2 * padding;
-                }
 
-                LineSpacing = (int)Math.Ceiling(font.GetHeight(graphics));
+                    Bitmap glyph = new Bitmap((int)Math.Ceiling(cellWidths[c]), LineSpacing);
+                    using (System.Drawing.Graphics glyphGraphics = System.Drawing.Graphics.FromImage(glyph))
+                    {
+                        glyphGraphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
+                        glyphGraphics.DrawString(c.ToString(), font, Brushes.White, padding, 0, format);
+                    }
+                    glyphs[c] = glyph;
+                }
             }
 
             Characters = new ReadOnlyCollection<char>(cellWidths.Keys.ToList());
@@ -124,12 +132,20 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         /// <summary>
-        /// Draws glyph by glyph in the graphics' current transform, the text's top left at the origin.
+        /// Draws glyph by glyph in the graphics' current transform, the text's top left at the origin, tinted
+        /// by the (straight alpha) colour.
         /// </summary>
         internal void Draw(System.Drawing.Graphics graphics, StringBuilder text, Color color)
         {
-            using (SolidBrush brush = new SolidBrush(System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B)))
+            using (ImageAttributes attributes = new ImageAttributes())
             {
+                Vector4 tint = color.ToVector4();
+                ColorMatrix matrix = new ColorMatrix();
+                matrix.Matrix00 = tint.X;
+                matrix.Matrix11 = tint.Y;
+                matrix.Matrix22 = tint.Z;
+                matrix.Matrix33 = tint.W;
+                attributes.SetColorMatrix(matrix);
                 float x = 0;
                 float y = 0;
                 bool lineStart = true;
@@ -154,8 +170,18 @@ namespace Microsoft.Xna.Framework.Graphics
                         x += Spacing;
                     }
 
-                    graphics.DrawString(c.ToString(), font, brush, x + padding, y, format);
-                    x += Cell(c);
+                    float cell = Cell(c);
+                    Bitmap glyph = glyphs[c];
+                    if (color == Color.White)
+                    {
+                        graphics.DrawImage(glyph, x, y, glyph.Width, glyph.Height);
+                    }
+                    else
+                    {
+                        PointF[] corners = { new PointF(x, y), new PointF(x + glyph.Width, y), new PointF(x, y + glyph.Height) };
+                        graphics.DrawImage(glyph, corners, new RectangleF(0, 0, glyph.Width, glyph.Height), GraphicsUnit.Pixel, attributes);
+                    }
+                    x += cell;
                     lineStart = false;
                 }
             }

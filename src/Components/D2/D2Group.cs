@@ -80,9 +80,12 @@ namespace IndieEngine.Components.D2
 
             if (DebugComponent.Get != null && DebugComponent.Get.DrawUIGroups)
             {
-                GraphicsModule.Get.SpriteBatch.Begin(SpriteSortMode.Texture, BlendState.AlphaBlend);
+                // Inside a batch someone else began (Tag set), this draws into it, as images and texts do.
+                if (GraphicsModule.Get.SpriteBatch.Tag == null)
+                    GraphicsModule.Get.SpriteBatch.Begin(SpriteSortMode.Texture, BlendState.AlphaBlend);
                 GraphicsModule.Get.SpriteBatch.Draw(RenderTools.WhiteSquareTexture, new Rectangle((int)positionDrawValue.X, (int)positionDrawValue.Y, (int)(sizeDrawValue.X * scaleDrawValue), (int)(sizeDrawValue.Y * scaleDrawValue)), Color.Gray.SetAlpha(20));
-                GraphicsModule.Get.SpriteBatch.End();
+                if (GraphicsModule.Get.SpriteBatch.Tag == null)
+                    GraphicsModule.Get.SpriteBatch.End();
             }
 
             foreach (D2Element element in childrenDrawCopy)
