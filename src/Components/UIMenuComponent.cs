@@ -174,8 +174,9 @@ namespace IndieEngine.Components {
 						IsHoveringItem = false;
 						for (int i = 0; i < traversionList.Count; i++) {
 							if (traversionList[i].IsInside(InputModule.Get.MouseControl.MousePosition, 0) && !traversionList[i].IsHidden) {
-		                        if (i != selectedItem)
-		                            moveDelta = i - selectedItem;
+		                        // The last item under the mouse is the one drawn on top; when it is the
+		                        // selected one, no move is left from items before it.
+		                        moveDelta = i - selectedItem;
 		                            
 								IsHoveringItem = true;
 							}

@@ -85,7 +85,8 @@ namespace Microsoft.Xna.Framework.Graphics
                 return;
             }
 
-            // The source is tinted at its own size first, which costs far less than tinting while scaling.
+            // The source is tinted at its own size first, which costs far less than tinting while scaling,
+            // and drawn through image attributes, the picture would not follow the graphics' transform here.
             using (System.Drawing.Bitmap tinted = new System.Drawing.Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb))
             using (ImageAttributes attributes = new ImageAttributes())
             {

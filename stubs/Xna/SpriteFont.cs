@@ -178,8 +178,17 @@ namespace Microsoft.Xna.Framework.Graphics
                     }
                     else
                     {
-                        PointF[] corners = { new PointF(x, y), new PointF(x + glyph.Width, y), new PointF(x, y + glyph.Height) };
-                        graphics.DrawImage(glyph, corners, new RectangleF(0, 0, glyph.Width, glyph.Height), GraphicsUnit.Pixel, attributes);
+                        // Tinted apart first: drawn through image attributes, the glyph would not follow
+                        // the graphics' transform here.
+                        using (Bitmap tinted = new Bitmap(glyph.Width, glyph.Height))
+                        {
+                            using (System.Drawing.Graphics tintGraphics = System.Drawing.Graphics.FromImage(tinted))
+                            {
+                                tintGraphics.DrawImage(glyph, new System.Drawing.Rectangle(0, 0, glyph.Width, glyph.Height), 0, 0, glyph.Width, glyph.Height, GraphicsUnit.Pixel, attributes);
+                            }
+
+                            graphics.DrawImage(tinted, x, y, glyph.Width, glyph.Height);
+                        }
                     }
                     x += cell;
                     lineStart = false;
