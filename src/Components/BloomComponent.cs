@@ -38,12 +38,15 @@ namespace IndieEngine.Components
         private RenderTarget2D sceneRenderTarget;
         private RenderTarget2D resultRenderTarget;
         private Color[] pixels;
-        // The bright parts at half size, three floats (red, green, blue) a pixel, and a second buffer for
-        // the blur's passes.
-        private float[] bloomMap;
-        private float[] blurBuffer;
         private int width;
         private int height;
+        // At half size, three floats (red, green, blue) a pixel: the bright parts, then the bloom to add;
+        // a second buffer for the blur's passes; and how much of the scene is kept under the bloom.
+        private float[] bloomMap;
+        private float[] blurBuffer;
+        private float[] keptMap;
+        // One line of the blur, padded at both ends with copies of its end values.
+        private float[] paddedLine;
 
         public BloomSettings Settings { get; set; }
 
@@ -69,6 +72,7 @@ namespace IndieEngine.Components
             pixels = new Color[width * height];
             bloomMap = new float[(width / 2) * (height / 2) * 3];
             blurBuffer = new float[bloomMap.Length];
+            keptMap = new float[bloomMap.Length];
         }
 
         public void BeginDraw()
@@ -113,20 +117,24 @@ namespace IndieEngine.Components
         private void ExtractBrightParts()
         {
             float threshold = Settings.BloomThreshold;
+            float stretch = 1 / (1 - threshold);
             int halfWidth = width / 2;
             for (int y = 0; y < height / 2; y++)
             {
                 for (int x = 0; x < halfWidth; x++)
                 {
-                    Color c1 = pixels[2 * y * width + 2 * x];
-                    Color c2 = pixels[2 * y * width + 2 * x + 1];
-                    Color c3 = pixels[(2 * y + 1) * width + 2 * x];
-                    Color c4 = pixels[(2 * y + 1) * width + 2 * x + 1];
-                    Vector3 c = (c1.ToVector3() + c2.ToVector3() + c3.ToVector3() + c4.ToVector3()) * 0.25f;
+                    int top = 2 * y * width + 2 * x;
+                    uint p1 = pixels[top].PackedValue;
+                    uint p2 = pixels[top + 1].PackedValue;
+                    uint p3 = pixels[top + width].PackedValue;
+                    uint p4 = pixels[top + width + 1].PackedValue;
                     int i = 3 * (y * halfWidth + x);
-                    bloomMap[i] = Saturate((c.X - threshold) / (1 - threshold));
-                    bloomMap[i + 1] = Saturate((c.Y - threshold) / (1 - threshold));
-                    bloomMap[i + 2] = Saturate((c.Z - threshold) / (1 - threshold));
+                    for (int channel = 0; channel < 3; channel++)
+                    {
+                        int shift = 8 * channel;
+                        float average = (((p1 >> shift) & 255) + ((p2 >> shift) & 255) + ((p3 >> shift) & 255) + ((p4 >> shift) & 255)) / (4 * 255f);
+                        bloomMap[i + channel] = Saturate((average - threshold) * stretch);
+                    }
                 }
             }
         }
@@ -139,30 +147,62 @@ namespace IndieEngine.Components
         {
             float sigma = Math.Max(Settings.BlurAmount, 0.01f);
             int radius = (int)Math.Ceiling(3 * sigma);
-            float[] weights = new float[radius + 1];
+            float[] weights = new float[2 * radius + 1];
             float total = 0;
-            for (int i = 0; i <= radius; i++)
+            for (int k = -radius; k <= radius; k++)
             {
-                weights[i] = (float)Math.Exp(-i * i / (2 * sigma * sigma));
-                total += i == 0 ? weights[i] : 2 * weights[i];
+                weights[k + radius] = (float)Math.Exp(-k * k / (2 * sigma * sigma));
+                total += weights[k + radius];
+            }
+            for (int k = 0; k < weights.Length; k++)
+            {
+                weights[k] /= total;
             }
 
             int length = step == 3 ? width / 2 : height / 2;
             int lines = step == 3 ? height / 2 : width / 2;
+            if (paddedLine == null || paddedLine.Length < length + 2 * radius)
+            {
+                paddedLine = new float[length + 2 * radius];
+            }
+
             for (int line = 0; line < lines; line++)
             {
-                for (int p = 0; p < length; p++)
+                for (int channel = 0; channel < 3; channel++)
                 {
-                    for (int channel = 0; channel < 3; channel++)
+                    int first = line * lineStep + channel;
+                    int last = first + (length - 1) * step;
+                    int bright = first;
+                    while (bright <= last && source[bright] == 0)
                     {
-                        float sum = 0;
-                        for (int k = -radius; k <= radius; k++)
+                        bright += step;
+                    }
+
+                    // A dark line stays dark, and most lines are.
+                    if (bright > last)
+                    {
+                        for (int p = first; p <= last; p += step)
                         {
-                            int q = Math.Min(Math.Max(p + k, 0), length - 1);
-                            sum += weights[Math.Abs(k)] * source[line * lineStep + q * step + channel];
+                            destination[p] = 0;
                         }
 
-                        destination[line * lineStep + p * step + channel] = sum / total;
+                        continue;
+                    }
+
+                    for (int p = -radius; p < length + radius; p++)
+                    {
+                        paddedLine[p + radius] = source[first + Math.Min(Math.Max(p, 0), length - 1) * step];
+                    }
+
+                    for (int p = 0; p < length; p++)
+                    {
+                        float sum = 0;
+                        for (int k = 0; k < weights.Length; k++)
+                        {
+                            sum += weights[k] * paddedLine[p + k];
+                        }
+
+                        destination[first + p * step] = sum;
                     }
                 }
             }
@@ -174,36 +214,67 @@ namespace IndieEngine.Components
         private void Combine()
         {
             BloomSettings s = Settings;
+            for (int i = 0; i < bloomMap.Length; i += 3)
+            {
+                AdjustSaturation(bloomMap, i, s.BloomSaturation, s.BloomIntensity);
+                for (int channel = 0; channel < 3; channel++)
+                {
+                    keptMap[i + channel] = 1 - Saturate(bloomMap[i + channel]);
+                }
+            }
+
+            // Under no bloom, a scene left at full intensity and saturation comes back as it was.
+            bool sceneKept = s.BaseSaturation == 1 && s.BaseIntensity == 1;
             int halfWidth = width / 2;
+            float[] scene = new float[3];
             for (int y = 0; y < height; y++)
             {
+                int halfRow = Math.Min(y / 2, height / 2 - 1) * halfWidth;
                 for (int x = 0; x < width; x++)
                 {
-                    int b = 3 * (Math.Min(y / 2, height / 2 - 1) * halfWidth + Math.Min(x / 2, halfWidth - 1));
-                    Vector3 bloom = AdjustSaturation(new Vector3(bloomMap[b], bloomMap[b + 1], bloomMap[b + 2]), s.BloomSaturation) * s.BloomIntensity;
-                    Color pixel = pixels[y * width + x];
-                    Vector3 scene = AdjustSaturation(pixel.ToVector3(), s.BaseSaturation) * s.BaseIntensity;
-                    scene = new Vector3(scene.X * (1 - Saturate(bloom.X)), scene.Y * (1 - Saturate(bloom.Y)), scene.Z * (1 - Saturate(bloom.Z)));
-                    Vector3 result = scene + bloom;
-                    pixels[y * width + x] = new Color(ToByte(result.X), ToByte(result.Y), ToByte(result.Z), pixel.A);
+                    int b = 3 * (halfRow + Math.Min(x / 2, halfWidth - 1));
+                    if (sceneKept && bloomMap[b] == 0 && bloomMap[b + 1] == 0 && bloomMap[b + 2] == 0)
+                    {
+                        continue;
+                    }
+
+                    uint pixel = pixels[y * width + x].PackedValue;
+                    scene[0] = (pixel & 255) / 255f;
+                    scene[1] = ((pixel >> 8) & 255) / 255f;
+                    scene[2] = ((pixel >> 16) & 255) / 255f;
+                    AdjustSaturation(scene, 0, s.BaseSaturation, s.BaseIntensity);
+                    uint result = pixel & 0xFF000000;
+                    for (int channel = 0; channel < 3; channel++)
+                    {
+                        result |= ToByte(scene[channel] * keptMap[b + channel] + bloomMap[b + channel]) << (8 * channel);
+                    }
+
+                    pixels[y * width + x].PackedValue = result;
                 }
             }
         }
 
-        private static Vector3 AdjustSaturation(Vector3 color, float saturation)
+        /// <summary>
+        /// Moves the colour at index toward or away from its grey by saturation, then scales it by
+        /// intensity.
+        /// </summary>
+        private static void AdjustSaturation(float[] color, int index, float saturation, float intensity)
         {
-            float grey = color.X * 0.3f + color.Y * 0.59f + color.Z * 0.11f;
-            return new Vector3(grey) + (color - new Vector3(grey)) * saturation;
+            float grey = color[index] * 0.3f + color[index + 1] * 0.59f + color[index + 2] * 0.11f;
+            for (int channel = index; channel < index + 3; channel++)
+            {
+                color[channel] = (grey + (color[channel] - grey) * saturation) * intensity;
+            }
         }
 
         private static float Saturate(float value)
         {
-            return MathHelper.Clamp(value, 0, 1);
+            return value < 0 ? 0 : value > 1 ? 1 : value;
         }
 
-        private static int ToByte(float value)
+        private static uint ToByte(float value)
         {
-            return (int)(value * 255 + 0.5f);
+            return value <= 0 ? 0 : value >= 1 ? 255 : (uint)(value * 255 + 0.5f);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for XNA 4.0 on this host: the game loop. Run opens a plain Windows Forms window of the back
-// buffer's size, pumps its events, ticks Update every TargetElapsedTime and Draw after it, and shows the back
-// buffer after each Draw. RunOneFrame updates and draws once without a window.
+// buffer's size, which pumps its events on a thread of its own (under Mono, pumping them from the game loop
+// stalls it), ticks Update every TargetElapsedTime and Draw after it, and shows the back buffer after each
+// Draw. RunOneFrame updates and draws once without a window.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -15,9 +16,8 @@ namespace Microsoft.Xna.Framework
     public class Game : IDisposable
     {
         internal GraphicsDeviceManager graphicsDeviceManager;
-        private GameWindowForm window;
         private bool started;
-        private bool exitRequested;
+        private volatile bool exitRequested;
         private const int MaxUpdatesPerDraw = 5;
 
         private GameTime gameTime = new GameTime(TimeSpan.Zero, TimeSpan.Zero);
@@ -42,17 +42,27 @@ namespace Microsoft.Xna.Framework
             get { return graphicsDeviceManager.GraphicsDevice; }
         }
 
+        /// <summary>
+        /// The window lives on a thread of its own, which pumps its events; this thread runs the game.
+        /// </summary>
         public void Run()
         {
-            window = new GameWindowForm(this, graphicsDeviceManager.PreferredBackBufferWidth, graphicsDeviceManager.PreferredBackBufferHeight);
-            window.Show();
             Start();
 
-            // The window's events are pumped straight after each frame is shown: under Mono, pumping them
-            // after a pause instead blocks for about a frame.
+            GameWindowForm window = null;
+            ManualResetEvent windowOpen = new ManualResetEvent(false);
+            Thread windowThread = new Thread(() =>
+            {
+                window = new GameWindowForm(this, graphicsDeviceManager.PreferredBackBufferWidth, graphicsDeviceManager.PreferredBackBufferHeight);
+                window.Load += (sender, e) => windowOpen.Set();
+                Application.Run(window);
+            });
+            windowThread.SetApartmentState(ApartmentState.STA);
+            windowThread.Start();
+            windowOpen.WaitOne();
+
             Stopwatch clock = Stopwatch.StartNew();
             TimeSpan nextTick = TimeSpan.Zero;
-            Application.DoEvents();
             while (!exitRequested)
             {
                 TimeSpan wait = nextTick - clock.Elapsed;
@@ -79,12 +89,12 @@ namespace Microsoft.Xna.Framework
 
                 Draw(gameTime);
                 window.Present(GraphicsDevice.BackBuffer);
-                Application.DoEvents();
             }
 
             OnExiting(this, EventArgs.Empty);
             UnloadContent();
-            window.Dispose();
+            window.CloseFromGame();
+            windowThread.Join();
         }
 
         public void RunOneFrame()
@@ -103,12 +113,11 @@ namespace Microsoft.Xna.Framework
             exitRequested = true;
         }
 
+        /// <summary>
+        /// Nothing is left to free here: the window goes when Run ends.
+        /// </summary>
         public void Dispose()
         {
-            if (window != null)
-            {
-                window.Dispose();
-            }
         }
 
         protected virtual void Initialize()
@@ -190,14 +199,17 @@ namespace Microsoft.Xna.Framework
     }
 
     /// <summary>
-    /// The game window: shows the back buffer, feeds Keyboard and Mouse, and tells the game when it has the
-    /// focus and when it is closed.
+    /// The game window: shows the newest frame, feeds Keyboard and Mouse, and tells the game when it has the
+    /// focus and when it is closed. Its own thread pumps its events and paints.
     /// </summary>
     internal class GameWindowForm : Form
     {
         private Game game;
         private System.Drawing.Bitmap shown;
+        private bool newFrame;
+        private volatile bool closed;
         private MouseButtons heldButtons;
+        private System.Windows.Forms.Timer paintTimer = new System.Windows.Forms.Timer();
 
         public GameWindowForm(Game game, int width, int height)
         {
@@ -208,14 +220,44 @@ namespace Microsoft.Xna.Framework
             MaximizeBox = false;
             KeyPreview = true;
             Mouse.Window = this;
+            shown = new System.Drawing.Bitmap(width, height);
+
+            paintTimer.Interval = 1;
+            paintTimer.Tick += (sender, e) =>
+            {
+                if (newFrame)
+                {
+                    Invalidate();
+                }
+            };
+            paintTimer.Start();
         }
 
+        /// <summary>
+        /// Called from the game's thread: keeps a copy of the frame for the window's thread to paint.
+        /// </summary>
         public void Present(System.Drawing.Bitmap backBuffer)
         {
-            shown = backBuffer;
-            using (System.Drawing.Graphics graphics = CreateGraphics())
+            lock (shown)
             {
-                graphics.DrawImageUnscaled(backBuffer, 0, 0);
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(shown))
+                {
+                    graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+                    graphics.DrawImageUnscaled(backBuffer, 0, 0);
+                }
+
+                newFrame = true;
+            }
+        }
+
+        /// <summary>
+        /// Closes the window from the game's thread, unless the user has closed it already.
+        /// </summary>
+        public void CloseFromGame()
+        {
+            if (!closed)
+            {
+                BeginInvoke(new MethodInvoker(Close));
             }
         }
 
@@ -225,9 +267,10 @@ namespace Microsoft.Xna.Framework
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            if (shown != null)
+            lock (shown)
             {
                 e.Graphics.DrawImageUnscaled(shown, 0, 0);
+                newFrame = false;
             }
         }
 
@@ -290,6 +333,7 @@ namespace Microsoft.Xna.Framework
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            closed = true;
             base.OnFormClosed(e);
             game.Exit();
         }

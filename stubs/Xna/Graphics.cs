@@ -159,8 +159,8 @@ namespace Microsoft.Xna.Framework.Graphics
             int[] pixels = new int[Width * Height];
             for (int i = 0; i < pixels.Length; i++)
             {
-                Color c = colors[i];
-                pixels[i] = c.A << 24 | c.R << 16 | c.G << 8 | c.B;
+                uint c = colors[i].PackedValue;
+                pixels[i] = (int)((c & 0xFF00FF00) | ((c >> 16) & 0xFF) | ((c & 0xFF) << 16));
             }
 
             BitmapData bitmapData = Bitmap.LockBits(new System.Drawing.Rectangle(0, 0, Width, Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
@@ -175,10 +175,11 @@ namespace Microsoft.Xna.Framework.Graphics
             Marshal.Copy(bitmapData.Scan0, pixels, 0, pixels.Length);
             bitmap.UnlockBits(bitmapData);
 
+            // The bitmap keeps B, G, R, A from the lowest byte up; Color keeps R, G, B, A.
             for (int i = 0; i < pixels.Length; i++)
             {
-                int p = pixels[i];
-                colors[i] = new Color((p >> 16) & 0xFF, (p >> 8) & 0xFF, p & 0xFF, (p >> 24) & 0xFF);
+                uint p = (uint)pixels[i];
+                colors[i].PackedValue = (p & 0xFF00FF00) | ((p >> 16) & 0xFF) | ((p & 0xFF) << 16);
             }
         }
     }

@@ -68,6 +68,7 @@ namespace Microsoft.Xna.Framework.Graphics
             }
 
             graphics.ResetTransform();
+            graphics.ResetClip();
             graphics.TranslateTransform(destinationRectangle.X, destinationRectangle.Y);
             graphics.RotateTransform(MathHelper.ToDegrees(rotation));
             graphics.ScaleTransform(destinationRectangle.Width / (float)source.Width, destinationRectangle.Height / (float)source.Height);
@@ -76,6 +77,12 @@ namespace Microsoft.Xna.Framework.Graphics
             {
                 graphics.TranslateTransform(source.Width, 0);
                 graphics.ScaleTransform(-1, 1);
+            }
+
+            // Copying (BlendState.Opaque) would otherwise clear the whole target around the sprite here.
+            if (graphics.CompositingMode == CompositingMode.SourceCopy)
+            {
+                graphics.SetClip(new System.Drawing.RectangleF(0, 0, source.Width, source.Height));
             }
 
             System.Drawing.Rectangle destination = new System.Drawing.Rectangle(0, 0, source.Width, source.Height);
@@ -114,6 +121,7 @@ namespace Microsoft.Xna.Framework.Graphics
             }
 
             graphics.ResetTransform();
+            graphics.ResetClip();
             graphics.TranslateTransform(position.X, position.Y);
             graphics.RotateTransform(MathHelper.ToDegrees(rotation));
             graphics.ScaleTransform(scale.X, scale.Y);
