@@ -1,6 +1,5 @@
 // Stand-in for XNA 4.0 on this host: keyboard, mouse and game pad. Keyboard and mouse state come from the
 // game window's own events; no game pad exists here, so every pad reads as disconnected.
-using System.Windows.Forms;
 
 namespace Microsoft.Xna.Framework.Input
 {
@@ -155,7 +154,7 @@ namespace Microsoft.Xna.Framework.Input
         /// </summary>
         internal static MouseState State;
 
-        internal static Form Window;
+        internal static GameWindow Window;
 
         public static MouseState GetState()
         {
@@ -170,7 +169,7 @@ namespace Microsoft.Xna.Framework.Input
             State = new MouseState(x, y, State.ScrollWheelValue, State.LeftButton, State.MiddleButton, State.RightButton, ButtonState.Released, ButtonState.Released);
             if (Window != null)
             {
-                Cursor.Position = Window.PointToScreen(new System.Drawing.Point(x, y));
+                Window.SetMousePosition(x, y);
             }
         }
     }
