@@ -46,7 +46,17 @@ namespace IndieEngine
 
         public static void buy(PlayerIndex playerIndex)
         {
-            System.Diagnostics.Process.Start("http://www.maker.example/index.php/oozi");
+            string storePage = "http://www.maker.example/index.php/oozi";
+            // Mono on Linux no longer hands a web address to the desktop's opener itself
+            // (mono/mono#19836), so the opener is named there.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                System.Diagnostics.Process.Start("xdg-open", storePage);
+            }
+            else
+            {
+                System.Diagnostics.Process.Start(storePage);
+            }
         }
 
         public static void messageEntered(IAsyncResult result)
