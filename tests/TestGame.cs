@@ -33,7 +33,8 @@ namespace IndieEngine.Tests
         }
 
         /// <summary>
-        /// A cleared scene, running, at normal speed, with no keys or buttons held.
+        /// A cleared scene, running, at normal speed, without effects or debug keys, with no keys or buttons
+        /// held.
         /// </summary>
         public static IndieGame Reset()
         {
@@ -41,11 +42,31 @@ namespace IndieEngine.Tests
             g.IsPaused = false;
             g.SpeedModifier = 1;
             g.IsActive = true;
+            InputModule.Get.DebugKeysEnabled = false;
+            GraphicsModule graphics = GraphicsModule.Get;
+            graphics.BloomEnabled = graphics.IsLetterboxing = graphics.DistortionEnabled = graphics.DistortionUsed = false;
+            graphics.D2CameraOffset = Vector2.Zero;
+            graphics.SetBloomSettings(new Components.BloomComponent.BloomSettings("Subtle", 0.4f, 1.6f, 1f, 1f, 1f, 1f));
             Keyboard.State = new KeyboardState();
             Mouse.State = new MouseState();
             g.Clear(null);
             Frames(2);
             return g;
+        }
+
+        /// <summary>
+        /// The frame as last drawn, row by row.
+        /// </summary>
+        public static Color[] BackBuffer()
+        {
+            Color[] pixels = new Color[1280 * 720];
+            Get.GraphicsDevice.GetBackBufferData(pixels);
+            return pixels;
+        }
+
+        public static Color Pixel(Color[] pixels, int x, int y)
+        {
+            return pixels[y * 1280 + x];
         }
 
         public static void Frames(int count)
