@@ -6,8 +6,7 @@ namespace Microsoft.Xna.Framework.Audio
 {
     public enum AudioChannels
     {
-        Mono = 1,
-        Stereo = 2
+        Mono = 1
     }
 
     public class SoundEffect : IDisposable
@@ -16,14 +15,14 @@ namespace Microsoft.Xna.Framework.Audio
         {
         }
 
-        public bool IsDisposed { get; private set; }
+        private bool isDisposed;
 
         /// <summary>
         /// Plays nothing audible; as in XNA, a disposed effect throws.
         /// </summary>
         public bool Play()
         {
-            if (IsDisposed)
+            if (isDisposed)
             {
                 throw new ObjectDisposedException("SoundEffect");
             }
@@ -33,7 +32,7 @@ namespace Microsoft.Xna.Framework.Audio
 
         public void Dispose()
         {
-            IsDisposed = true;
+            isDisposed = true;
         }
     }
 }
@@ -43,22 +42,21 @@ namespace Microsoft.Xna.Framework.Media
     public enum MediaState
     {
         Stopped,
-        Playing,
-        Paused
+        Playing
     }
 
+    /// <summary>
+    /// A song is only ever handed to the silent media player here, so it keeps nothing.
+    /// </summary>
     public class Song
     {
-        private Song(string name)
+        private Song()
         {
-            Name = name;
         }
-
-        public string Name { get; private set; }
 
         public static Song FromUri(string name, Uri uri)
         {
-            return new Song(name);
+            return new Song();
         }
     }
 

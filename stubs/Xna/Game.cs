@@ -25,7 +25,7 @@ namespace Microsoft.Xna.Framework
             TargetElapsedTime = TimeSpan.FromTicks(166667);
         }
 
-        public ContentManager Content { get; set; }
+        public ContentManager Content { get; private set; }
 
         public TimeSpan TargetElapsedTime { get; set; }
 

@@ -19,7 +19,7 @@ namespace Microsoft.Xna.Framework.Graphics
             Viewport = new Viewport(0, 0, width, height);
         }
 
-        public Viewport Viewport { get; set; }
+        public Viewport Viewport { get; private set; }
 
         internal Bitmap BackBuffer
         {
@@ -27,7 +27,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         /// <summary>
-        /// What SpriteBatch and Clear draw into: the render target, or the back buffer when it is null.
+        /// What SpriteBatch draws into: the render target, or the back buffer when it is null.
         /// </summary>
         internal Bitmap CurrentTarget
         {
@@ -37,14 +37,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetRenderTarget(RenderTarget2D renderTarget)
         {
             this.renderTarget = renderTarget;
-        }
-
-        public void Clear(Color color)
-        {
-            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(CurrentTarget))
-            {
-                graphics.Clear(System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B));
-            }
         }
 
         public void GetBackBufferData<T>(T[] data) where T : struct
@@ -195,18 +187,14 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum SpriteSortMode
     {
         Deferred,
-        Immediate,
-        Texture,
-        BackToFront,
-        FrontToBack
+        Texture
     }
 
     [Flags]
     public enum SpriteEffects
     {
         None = 0,
-        FlipHorizontally = 1,
-        FlipVertically = 2
+        FlipHorizontally = 1
     }
 
     public class BlendState
@@ -230,23 +218,15 @@ namespace Microsoft.Xna.Framework.Graphics
     {
     }
 
+    /// <summary>
+    /// Render states the engine only carries in its draw parameters, for the game's own 3D drawing.
+    /// </summary>
     public enum CullMode
     {
-        None,
-        CullClockwiseFace,
-        CullCounterClockwiseFace
     }
 
     public enum CompareFunction
     {
-        Always,
-        Never,
-        Less,
-        LessEqual,
-        Equal,
-        GreaterEqual,
-        Greater,
-        NotEqual
     }
 
     public struct VertexPositionColorTexture

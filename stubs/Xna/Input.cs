@@ -23,31 +23,22 @@ namespace Microsoft.Xna.Framework.Input
         D5 = 53,
         D6 = 54,
         A = 65,
-        B = 66,
         C = 67,
         D = 68,
-        E = 69,
         F = 70,
         G = 71,
-        H = 72,
         I = 73,
-        J = 74,
         K = 75,
         L = 76,
-        M = 77,
         N = 78,
         O = 79,
         P = 80,
         Q = 81,
-        R = 82,
         S = 83,
         T = 84,
         U = 85,
-        V = 86,
         W = 87,
-        X = 88,
         Y = 89,
-        Z = 90,
         LeftShift = 160,
         LeftControl = 162,
         LeftAlt = 164
@@ -178,19 +169,7 @@ namespace Microsoft.Xna.Framework.Input
     public enum Buttons
     {
         DPadUp = 1,
-        DPadDown = 2,
-        DPadLeft = 4,
-        DPadRight = 8,
-        Start = 16,
-        Back = 32,
-        LeftStick = 64,
-        RightStick = 128,
-        LeftShoulder = 256,
-        RightShoulder = 512,
-        A = 4096,
-        B = 8192,
-        X = 16384,
-        Y = 32768
+        Back = 32
     }
 
     public static class GamePad

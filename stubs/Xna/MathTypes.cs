@@ -53,11 +53,6 @@ namespace Microsoft.Xna.Framework
             Width = width;
             Height = height;
         }
-
-        public override string ToString()
-        {
-            return "{X:" + X + " Y:" + Y + " Width:" + Width + " Height:" + Height + "}";
-        }
     }
 
     /// <summary>

@@ -49,7 +49,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public int Index { get; internal set; }
 
-        public Matrix Transform { get; set; }
+        public Matrix Transform { get; private set; }
 
         public ModelBone Parent { get; private set; }
     }

@@ -92,23 +92,9 @@ namespace Microsoft.Xna.Framework.Graphics
                 return;
             }
 
-            // The source is tinted at its own size first, which costs far less than tinting while scaling,
-            // and drawn through image attributes, the picture would not follow the graphics' transform here.
-            using (System.Drawing.Bitmap tinted = new System.Drawing.Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb))
-            using (ImageAttributes attributes = new ImageAttributes())
+            // The source is tinted at its own size first, which costs far less than tinting while scaling.
+            using (System.Drawing.Bitmap tinted = Tint(texture.Bitmap, source, Straight(color)))
             {
-                Vector4 tint = Straight(color).ToVector4();
-                ColorMatrix matrix = new ColorMatrix();
-                matrix.Matrix00 = tint.X;
-                matrix.Matrix11 = tint.Y;
-                matrix.Matrix22 = tint.Z;
-                matrix.Matrix33 = tint.W;
-                attributes.SetColorMatrix(matrix);
-                using (System.Drawing.Graphics tintGraphics = System.Drawing.Graphics.FromImage(tinted))
-                {
-                    tintGraphics.DrawImage(texture.Bitmap, destination, source.X, source.Y, source.Width, source.Height, System.Drawing.GraphicsUnit.Pixel, attributes);
-                }
-
                 graphics.DrawImage(tinted, destination);
             }
         }
@@ -129,6 +115,30 @@ namespace Microsoft.Xna.Framework.Graphics
             graphics.InterpolationMode = InterpolationMode.Bilinear;
             spriteFont.Draw(graphics, text, Straight(color));
             graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
+        }
+
+        /// <summary>
+        /// A copy of the source's region with each channel scaled by the (straight alpha) colour's. The
+        /// copy is made apart because, drawn through image attributes, a picture does not follow the
+        /// graphics' transform here.
+        /// </summary>
+        internal static System.Drawing.Bitmap Tint(System.Drawing.Bitmap source, Rectangle region, Color color)
+        {
+            System.Drawing.Bitmap tinted = new System.Drawing.Bitmap(region.Width, region.Height, PixelFormat.Format32bppArgb);
+            using (ImageAttributes attributes = new ImageAttributes())
+            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(tinted))
+            {
+                Vector4 tint = color.ToVector4();
+                ColorMatrix matrix = new ColorMatrix();
+                matrix.Matrix00 = tint.X;
+                matrix.Matrix11 = tint.Y;
+                matrix.Matrix22 = tint.Z;
+                matrix.Matrix33 = tint.W;
+                attributes.SetColorMatrix(matrix);
+                graphics.DrawImage(source, new System.Drawing.Rectangle(0, 0, region.Width, region.Height), region.X, region.Y, region.Width, region.Height, System.Drawing.GraphicsUnit.Pixel, attributes);
+            }
+
+            return tinted;
         }
 
         private static Color Straight(Color premultiplied)

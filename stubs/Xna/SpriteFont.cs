@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -99,33 +98,14 @@ namespace Microsoft.Xna.Framework.Graphics
             }
 
             float width = 0;
-            float lineWidth = 0;
+            Walk(text, (c, x, y) => width = Math.Max(width, x + Cell(c)));
             int lines = 1;
-            bool lineStart = true;
             for (int i = 0; i < text.Length; i++)
             {
-                char c = text[i];
-                if (c == '\r')
-                {
-                    continue;
-                }
-
-                if (c == '\n')
+                if (text[i] == '\n')
                 {
                     lines++;
-                    lineWidth = 0;
-                    lineStart = true;
-                    continue;
                 }
-
-                if (!lineStart)
-                {
-                    lineWidth += Spacing;
-                }
-
-                lineWidth += Cell(c);
-                lineStart = false;
-                width = Math.Max(width, lineWidth);
             }
 
             return new Vector2(width, lines * LineSpacing);
@@ -137,62 +117,55 @@ namespace Microsoft.Xna.Framework.Graphics
         /// </summary>
         internal void Draw(System.Drawing.Graphics graphics, StringBuilder text, Color color)
         {
-            using (ImageAttributes attributes = new ImageAttributes())
+            Walk(text, (c, x, y) =>
             {
-                Vector4 tint = color.ToVector4();
-                ColorMatrix matrix = new ColorMatrix();
-                matrix.Matrix00 = tint.X;
-                matrix.Matrix11 = tint.Y;
-                matrix.Matrix22 = tint.Z;
-                matrix.Matrix33 = tint.W;
-                attributes.SetColorMatrix(matrix);
-                float x = 0;
-                float y = 0;
-                bool lineStart = true;
-                for (int i = 0; i < text.Length; i++)
+                Bitmap glyph = glyphs[c];
+                if (color == Color.White)
                 {
-                    char c = text[i];
-                    if (c == '\r')
-                    {
-                        continue;
-                    }
-
-                    if (c == '\n')
-                    {
-                        x = 0;
-                        y += LineSpacing;
-                        lineStart = true;
-                        continue;
-                    }
-
-                    if (!lineStart)
-                    {
-                        x += Spacing;
-                    }
-
-                    float cell = Cell(c);
-                    Bitmap glyph = glyphs[c];
-                    if (color == Color.White)
-                    {
-                        graphics.DrawImage(glyph, x, y, glyph.Width, glyph.Height);
-                    }
-                    else
-                    {
-                        // Tinted apart first: drawn through image attributes, the glyph would not follow
-                        // the graphics' transform here.
-                        using (Bitmap tinted = new Bitmap(glyph.Width, glyph.Height))
-                        {
-                            using (System.Drawing.Graphics tintGraphics = System.Drawing.Graphics.FromImage(tinted))
-                            {
-                                tintGraphics.DrawImage(glyph, new System.Drawing.Rectangle(0, 0, glyph.Width, glyph.Height), 0, 0, glyph.Width, glyph.Height, GraphicsUnit.Pixel, attributes);
-                            }
-
-                            graphics.DrawImage(tinted, x, y, glyph.Width, glyph.Height);
-                        }
-                    }
-                    x += cell;
-                    lineStart = false;
+                    graphics.DrawImage(glyph, x, y, glyph.Width, glyph.Height);
+                    return;
                 }
+
+                using (Bitmap tinted = SpriteBatch.Tint(glyph, new Rectangle(0, 0, glyph.Width, glyph.Height), color))
+                {
+                    graphics.DrawImage(tinted, x, y, glyph.Width, glyph.Height);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Places each glyph at the pen, which then moves on by the glyph's cell plus Spacing; a line break
+        /// takes the pen back to the left, LineSpacing down.
+        /// </summary>
+        private void Walk(StringBuilder text, Action<char, float, float> place)
+        {
+            float x = 0;
+            float y = 0;
+            bool lineStart = true;
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                if (c == '\r')
+                {
+                    continue;
+                }
+
+                if (c == '\n')
+                {
+                    x = 0;
+                    y += LineSpacing;
+                    lineStart = true;
+                    continue;
+                }
+
+                if (!lineStart)
+                {
+                    x += Spacing;
+                }
+
+                place(c, x, y);
+                x += Cell(c);
+                lineStart = false;
             }
         }
 

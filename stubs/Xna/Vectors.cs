@@ -3,7 +3,7 @@ using System;
 
 namespace Microsoft.Xna.Framework
 {
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float X;
         public float Y;
@@ -55,11 +55,6 @@ namespace Microsoft.Xna.Framework
             return new Vector2(a.X - b.X, a.Y - b.Y);
         }
 
-        public static Vector2 operator -(Vector2 value)
-        {
-            return new Vector2(-value.X, -value.Y);
-        }
-
         public static Vector2 operator *(Vector2 a, Vector2 b)
         {
             return new Vector2(a.X * b.X, a.Y * b.Y);
@@ -90,11 +85,6 @@ namespace Microsoft.Xna.Framework
             return !(a == b);
         }
 
-        public bool Equals(Vector2 other)
-        {
-            return this == other;
-        }
-
         public override bool Equals(object obj)
         {
             return obj is Vector2 && this == (Vector2)obj;
@@ -111,7 +101,7 @@ namespace Microsoft.Xna.Framework
         }
     }
 
-    public struct Vector3 : IEquatable<Vector3>
+    public struct Vector3
     {
         public float X;
         public float Y;
@@ -230,11 +220,6 @@ namespace Microsoft.Xna.Framework
             return !(a == b);
         }
 
-        public bool Equals(Vector3 other)
-        {
-            return this == other;
-        }
-
         public override bool Equals(object obj)
         {
             return obj is Vector3 && this == (Vector3)obj;
@@ -269,11 +254,6 @@ namespace Microsoft.Xna.Framework
         public static Vector4 operator *(Vector4 a, Vector4 b)
         {
             return new Vector4(a.X * b.X, a.Y * b.Y, a.Z * b.Z, a.W * b.W);
-        }
-
-        public override string ToString()
-        {
-            return "{X:" + X + " Y:" + Y + " Z:" + Z + " W:" + W + "}";
         }
     }
 }
