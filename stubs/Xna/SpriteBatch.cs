@@ -31,7 +31,6 @@ namespace Microsoft.Xna.Framework.Graphics
             graphics.CompositingMode = blendState == BlendState.Opaque ? CompositingMode.SourceCopy : CompositingMode.SourceOver;
             graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
             graphics.PixelOffsetMode = PixelOffsetMode.Half;
-            graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
         }
 
         public void Begin(SpriteSortMode sortMode, BlendState blendState, SamplerState samplerState, DepthStencilState depthStencilState, RasterizerState rasterizerState)
