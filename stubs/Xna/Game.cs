@@ -15,7 +15,7 @@ namespace Microsoft.Xna.Framework
 
         internal GraphicsDeviceManager graphicsDeviceManager;
         private bool started;
-        private volatile bool exitRequested;
+        private bool exitRequested;
 
         private GameTime gameTime = new GameTime(TimeSpan.Zero, TimeSpan.Zero);
 
