@@ -123,24 +123,38 @@ namespace IndieEngine
             else
             {
                 int int_part = (int)float_val;
-	            Concat(string_builder, int_part, pad_amount, pad_char, 10);
-	            string_builder.Append('.');	
 
                 // The fraction is scaled by 10^decimal_places and rounded. For 1.05 with 2 places,
                 // 0.05 becomes about 5.0, plus 0.5 truncates to 5.
                 float v = Math.Abs(float_val - int_part);
                 uint fraction_digits = decimal_places;
+                uint one = 1;
 	
 	            do
                 {
                     v *= 10;
+                    one *= 10;
                     --decimal_places;
                 }
 	            while (decimal_places > 0);
 	            v += 0.5f;
+	            uint fraction = (uint)v;
+	            // A fraction that rounds up to a whole one is carried: 1.999 with 2 places is 2.00.
+	            if (fraction >= one)
+	            {
+	                fraction -= one;
+	                int_part += float_val < 0 ? -1 : 1;
+	            }
+	            // An integer part of 0 carries no sign, so -0.5 writes its own minus.
+	            if (int_part == 0 && float_val < 0 && fraction > 0)
+	            {
+	                string_builder.Append('-');
+	            }
+	            Concat(string_builder, int_part, pad_amount, pad_char, 10);
+	            string_builder.Append('.');	
 	            // Padding the fraction to fraction_digits keeps its leading zeros, so 5 prints as
 	            // "05" and the result is "1.05".
-	            Concat(string_builder, (uint)v, fraction_digits, '0', 10);
+	            Concat(string_builder, fraction, fraction_digits, '0', 10);
             }
 
             return string_builder;

@@ -72,6 +72,9 @@ namespace IndieEngine.Tests
             Assert.Equal("  FF", new StringBuilder().Concat(255u, 4, ' ', 16).ToString());
             Assert.Equal("101", new StringBuilder().Concat(5, 0, '0', 2).ToString());
             Assert.Equal("1.05", new StringBuilder().Concat(1.05f, 2).ToString());
+            Assert.Equal("-0.50", new StringBuilder().Concat(-0.5f, 2).ToString());
+            Assert.Equal("2.00", new StringBuilder().Concat(1.999f, 2).ToString());
+            Assert.Equal("-10.000", new StringBuilder().Concat(-9.9999f, 3).ToString());
             Assert.Equal("3", new StringBuilder().Concat(2.5f, 0).ToString());
             Assert.Equal("-3", new StringBuilder().Concat(-2.5f, 0).ToString());
             Assert.Equal("x=12.50000", new StringBuilder("x=").Concat(12.5f).ToString());
