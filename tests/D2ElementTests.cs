@@ -105,16 +105,25 @@ namespace IndieEngine.Tests
             text.Size = new Vector2(60, 200);
             text.SetText("aaa bbb\nccc");
             text.Color = Color.Red;
+            // A word wider than the box stays whole on its own line.
+            D2Text longWord = new D2Text(scene.Root, "Supercalifragilistic ok");
+            longWord.SetFont("smallest");
+            longWord.Position = new Vector2(300, 400);
+            longWord.Size = new Vector2(50, 200);
+            longWord.Color = Color.Red;
             TestGame.Frames(2);
 
             Color[] frame = TestGame.BackBuffer();
             int lineSpacing = Fonts.GetFont("smallest").Key.LineSpacing;
-            Func<int, bool> inkOnLine = line => Enumerable.Range(400 + line * lineSpacing, lineSpacing)
-                .Any(y => Enumerable.Range(0, 60).Any(x => TestGame.Pixel(frame, x, y).R > 100));
-            Assert.True(inkOnLine(0));
-            Assert.True(inkOnLine(1));
-            Assert.True(inkOnLine(2));
-            Assert.False(inkOnLine(3));
+            Func<int, int, int, bool> inkOnLine = (left, width, line) => Enumerable.Range(400 + line * lineSpacing, lineSpacing)
+                .Any(y => Enumerable.Range(left, width).Any(x => TestGame.Pixel(frame, x, y).R > 100));
+            Assert.True(inkOnLine(0, 60, 0));
+            Assert.True(inkOnLine(0, 60, 1));
+            Assert.True(inkOnLine(0, 60, 2));
+            Assert.False(inkOnLine(0, 60, 3));
+            Assert.True(inkOnLine(350, 100, 0));
+            Assert.True(inkOnLine(300, 50, 1));
+            Assert.False(inkOnLine(300, 400, 2));
         }
 
         [Fact]

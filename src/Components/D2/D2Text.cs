@@ -269,10 +269,16 @@ namespace IndieEngine.Components.D2
                     end = findFirstWhiteSpace(text, lastEnd + 1);
 
                     singleLine.Append(text, lastEnd, end - lastEnd);
-                    // The word that crosses the width stays on the current line. The break lands
-                    // on the whitespace after it, so a line can run wider than Size.X.
+                    // The word that crosses the width moves to the next line: the break lands on
+                    // the whitespace before it. A first word wider than Size.X stays whole on a
+                    // line of its own, which runs wider, and the break lands on the whitespace
+                    // after it.
                     if (font.MeasureString(singleLine).X * fontSize >= Size.X)
                     {
+                        if (lastEnd == start)
+                        {
+                            lastEnd = end;
+                        }
                         break;
                     }
                     if (end == text.Length)
