@@ -91,6 +91,17 @@ namespace IndieEngine.Tests
             bool found;
             Assert.Equal(20, move.FindKey(D2Key.KeyType.Position, 1, out found).data.Y);
             Assert.Equal(0.3f, move.FindKey(D2Key.KeyType.Alpha, 0.5f, out found).data.X);
+
+            // A UI component from a file is drawn once, off the camera.
+            TestGame.Reset();
+            D2Component ui = D2Component.LoadElementsFromFile(elements, new GameObject(), true);
+            ui.ScrollingSpeedFactor = 1;
+            ui.Root.Position = new Vector2(500, 400);
+            GraphicsModule.Get.D2CameraOffset = new Vector2(-100, 0);
+            TestGame.Frames(2);
+            Color[] frame = TestGame.BackBuffer();
+            Assert.Equal(Color.White, TestGame.Pixel(frame, 545, 455));
+            Assert.Equal(Color.Black, TestGame.Pixel(frame, 645, 455));
         }
 
         [Fact]

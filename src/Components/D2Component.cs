@@ -375,12 +375,15 @@ namespace IndieEngine.Components {
 		
 		public static D2Component LoadElementsFromFile(string filePath, GameObject gameObject, bool isUIComponent) {
 			// The component is built without an owner so that the constructor does not register it
-			// as a game drawable; that registration is done below, once the owner has been set.
+			// as a game drawable; that registration is done below, once the owner has been set, for
+			// game components only, as the constructor does. A UI component registers on its first
+			// PreUpdate.
 			D2Component d2Component = new D2Component(null, isUIComponent);
 			d2Component.LoadElementsFromFile(filePath);
 			d2Component.Owner = gameObject;
 			gameObject.AddComponent(d2Component);
-			GraphicsModule.Get.AddDrawableGame2D(d2Component);
+			if (!isUIComponent)
+				GraphicsModule.Get.AddDrawableGame2D(d2Component);
 			return d2Component;
 		}
 
