@@ -215,6 +215,14 @@ namespace IndieEngine.Tests
             TestGame.MoveMouse(200, 240, ButtonState.Pressed);
             TestGame.Frames(1);
             Assert.Equal("options", menu.LastAction);
+
+            // Below every option, a click accepts nothing.
+            TestGame.MoveMouse(200, 600, ButtonState.Released);
+            TestGame.Frames(1);
+            Assert.False(menu.IsHoveringItem);
+            TestGame.MoveMouse(200, 600, ButtonState.Pressed);
+            TestGame.Frames(1);
+            Assert.Equal("options", menu.LastAction);
         }
     }
 }

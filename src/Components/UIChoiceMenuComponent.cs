@@ -44,6 +44,8 @@ namespace IndieEngine.Components
         public void AddOption(String text, String acceptAction,String tooltipText)
         {
             D2Group newOption = new D2Group(optionsGroup);
+            // An option takes only its own slot, so a click outside every option accepts nothing.
+            newOption.Size = new Vector2(300, OptionHeight);
             // Options stack downward by insertion order: index 0 sits at y = -310, index 2 at y =
             // -110.
             newOption.Position = options.Count * new Vector2(0, OptionHeight) + new Vector2(0, -310);
