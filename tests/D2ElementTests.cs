@@ -64,12 +64,12 @@ namespace IndieEngine.Tests
             Assert.Equal(new Vector2(20, 30), child.GetFinalPosition());
             Assert.Equal(2, child.GetFinalScale());
 
-            // A flip mirrors the flipped group's own offset, and left alignment turns into right.
+            // A flipped group keeps its place; under it left alignment turns into right and the offset is mirrored.
             parent.Scale = 1;
             parent.IsFlipped = true;
             Assert.True(child.GetFinalFlip());
-            Assert.Equal(new Vector2(-10, 20), parent.GetFinalPosition());
-            Assert.Equal(new Vector2(-10 + 200 - 20 - 5, 25), child.GetFinalPosition());
+            Assert.Equal(new Vector2(10, 20), parent.GetFinalPosition());
+            Assert.Equal(new Vector2(10 + 200 - 20 - 5, 25), child.GetFinalPosition());
 
             // A quarter turn takes the child's pivot (25, 30) about the parent's (110, 70) to (150, -15);
             // the child's corner is its own pivot (10, 5) before that.

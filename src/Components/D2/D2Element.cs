@@ -224,7 +224,7 @@ namespace IndieEngine.Components.D2
             // This local shadows the scale field and already includes the parent's scale.
             float scale = Scale * ScaleModifier * parentScale;
             Vector2 end = parentPos;
-            Vector2 flip = new Vector2(parentFlip != IsFlipped ? -1 : 1, 1);
+            Vector2 flip = new Vector2(parentFlip ? -1 : 1, 1);
             if (horizontalAlignment == HorizontalAlignmentType.Center)
             {
                 end.X += (parentSize.X - Size.X * scale) / 2f;
@@ -243,8 +243,8 @@ namespace IndieEngine.Components.D2
             {
                 end.Y += (parentSize.Y - Size.Y * scale);
             }
-            // The offset and pivot are rotated about the parent pivot and then mirrored on X when
-            // the flip differs. Example: with no rotation or flip this reduces to (Position +
+            // The offset and pivot are rotated about the parent pivot and then mirrored on X under
+            // a flipped parent, as the alignment is. Example: with no rotation or flip this reduces to (Position +
             // PositionModifier) * parentScale.
             end += (Vector2.Transform(rotationPivot * scale + (Position + PositionModifier) * parentScale - parentPivot * scale, Matrix.CreateRotationZ(parentRot)) + (parentPivot - rotationPivot) * scale) * flip;
             return end;
