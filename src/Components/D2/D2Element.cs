@@ -244,8 +244,8 @@ namespace IndieEngine.Components.D2
                 end.Y += (parentSize.Y - Size.Y * scale);
             }
             // The offset and pivot are rotated about the parent pivot and then mirrored on X under
-            // a flipped parent, as the alignment is. Example: with no rotation or flip this reduces to (Position +
-            // PositionModifier) * parentScale.
+            // a flipped parent, as the alignment is. Example: with no rotation or flip this reduces
+            // to (Position + PositionModifier) * parentScale.
             end += (Vector2.Transform(rotationPivot * scale + (Position + PositionModifier) * parentScale - parentPivot * scale, Matrix.CreateRotationZ(parentRot)) + (parentPivot - rotationPivot) * scale) * flip;
             return end;
         }
