@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using IndieEngine.Components;
 using IndieEngine.Components.D2;
 using Xunit;
@@ -30,6 +31,13 @@ namespace IndieEngine.Tests
             D2Image hidden = Square(scene.Root, new Vector2(200, 100), Color.Red);
             hidden.IsHidden = true;
             Square(scene.Root, new Vector2(300, 100), new Color(0, 0, 255, 128));
+            // The right half of a red and yellow texture, resized, shows only yellow.
+            Texture2D halves = new Texture2D(GraphicsModule.Get.GraphicsDevice, 8, 8);
+            halves.SetData(Enumerable.Range(0, 64).Select(i => i % 8 < 4 ? Color.Red : Color.Yellow).ToArray());
+            D2Image cropped = new D2Image(scene.Root, halves);
+            cropped.SetTextureCoords(new Vector2(0.5f, 0), Vector2.One);
+            cropped.Size = new Vector2(40, 40);
+            cropped.Position = new Vector2(400, 100);
             TestGame.Frames(2);
 
             Color[] frame = TestGame.BackBuffer();
@@ -38,6 +46,8 @@ namespace IndieEngine.Tests
             Color blended = TestGame.Pixel(frame, 310, 110);
             Assert.InRange(blended.B, 120, 135);
             Assert.Equal(0, blended.R);
+            Assert.Equal(Color.Yellow, TestGame.Pixel(frame, 405, 105));
+            Assert.Equal(Color.Yellow, TestGame.Pixel(frame, 434, 134));
         }
 
         [Fact]
@@ -163,6 +173,10 @@ namespace IndieEngine.Tests
             Assert.True(inner.IsInside(new Vector2(60, 60), 0));
             Assert.False(inner.IsInside(new Vector2(71, 60), 0));
             Assert.True(inner.IsInside(new Vector2(71, 60), 2));
+            // A move made after PreUpdate reaches the hit rectangle at the next PreUpdate.
+            inner.Position = new Vector2(200, 200);
+            scene.Root.PostUpdate();
+            Assert.True(inner.IsInside(new Vector2(60, 60), 0));
 
             scene.Root.SetFirst(other);
             Assert.Same(other, scene.Root.Children[0]);

@@ -64,7 +64,7 @@ namespace IndieEngine.Components.D2
 
         public override void PostUpdate()
         {
-            base.PreUpdate();
+            base.PostUpdate();
 
             foreach (D2Element element in children)
             {

@@ -87,9 +87,9 @@ namespace IndieEngine.Components.D2
                     (int)(positionDrawValue.Y - screenOffset.Y),
                     (int)(sizeDrawValue.X * scaleDrawValue),
                     (int)(sizeDrawValue.Y * scaleDrawValue));
-                // The source rectangle takes its size from the current Size rather than from the
-                // fractions.
-                textureRect = new Rectangle((int)(imageDrawValue.Width * leftTop.X), (int)(imageDrawValue.Height * leftTop.Y), (int)Size.X, (int)Size.Y);
+                // The source rectangle is the cropped part of the texture, whatever the element's
+                // size.
+                textureRect = new Rectangle((int)(imageDrawValue.Width * leftTop.X), (int)(imageDrawValue.Height * leftTop.Y), (int)(imageDrawValue.Width * (rightBottom.X - leftTop.X)), (int)(imageDrawValue.Height * (rightBottom.Y - leftTop.Y)));
                 GraphicsModule.Get.SpriteBatch.Draw(imageDrawValue, d, textureRect, colorDrawValue);
             }
             else
