@@ -82,6 +82,12 @@ namespace IndieEngine.Tests
             animation.Target.RotationModifier = 3;
             Play(animation, 0.5f);
             Assert.Equal(2f, animation.Target.RotationModifier, 3);
+            // A channel with a target override starts from the override's value.
+            D2Group other = new D2Group(null);
+            other.RotationModifier = 5;
+            animation.TargetOverrides[(int)D2Key.KeyType.Rotation] = other;
+            Play(animation, 0.5f);
+            Assert.Equal(3f, other.RotationModifier, 3);
         }
 
         [Fact]

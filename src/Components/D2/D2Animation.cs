@@ -148,8 +148,8 @@ namespace IndieEngine.Components.D2
 		}
 
 		/// <summary>
-		/// Snapshots Target's current values as a replacement first key for every non-empty
-		/// channel, used until the first loop wraps.
+		/// Snapshots the current values of each non-empty channel's target (its override, else
+		/// Target) as a replacement first key, used until the first loop wraps.
 		/// </summary>
 		private void CopyInitialValues()
 		{
@@ -160,21 +160,24 @@ namespace IndieEngine.Components.D2
 				if (keys[channelIndex].Count != 0)
 				{
 					D2Key key = keys[channelIndex][0];
+					// ApplyKeys writes the channel to its override when it has one, so the snapshot
+					// reads from there too.
+					D2Element source = targetOverrides[channelIndex] != null ? targetOverrides[channelIndex] : Target;
 					if (channelIndex == (int)D2Key.KeyType.Alpha)
-						key.data = new Vector3(Target.ColorModifier.A / 255.0f, 0, 0);
+						key.data = new Vector3(source.ColorModifier.A / 255.0f, 0, 0);
 					if (channelIndex == (int)D2Key.KeyType.Scale)
-						key.data = new Vector3(Target.ScaleModifier, 0, 0);
+						key.data = new Vector3(source.ScaleModifier, 0, 0);
 					if (channelIndex == (int)D2Key.KeyType.Position)
-						key.data = new Vector3(Target.PositionModifier.X, Target.PositionModifier.Y, 0);
+						key.data = new Vector3(source.PositionModifier.X, source.PositionModifier.Y, 0);
 					if (channelIndex == (int)D2Key.KeyType.Color)
 					{
-						var col = Target.ColorModifier;
+						var col = source.ColorModifier;
 						// Colour channels stay unscaled 0 to 255, matching the byte casts in
 						// ApplyKeys.
-						key.data = new Vector3(col.R, Target.ColorModifier.G, Target.ColorModifier.B);
+						key.data = new Vector3(col.R, source.ColorModifier.G, source.ColorModifier.B);
 					}
 					if (channelIndex == (int)D2Key.KeyType.Rotation)
-						key.data = new Vector3(Target.RotationModifier, 0, 0);
+						key.data = new Vector3(source.RotationModifier, 0, 0);
 					initialValues[channelIndex] = key;
 					initialValuesSet[channelIndex] = true;
 				}
@@ -185,6 +188,7 @@ namespace IndieEngine.Components.D2
 			// Stays false unless CopyInitialValues runs, so key 0 is used as stored.
 			isFirstLoop = false;
 			time = 0;
+			isFinished = false;
 			forceFinished = false;
 			for (int index = 0; index < (int)D2Key.KeyType.NumKeyTypes; index++)
 			{

@@ -203,7 +203,7 @@ namespace IndieEngine.Components.D2
                     offset += new Vector2(0, sizeDrawValue.Y - newLinesDrawValue.Count * fontDrawValue.LineSpacing * fontSizeDrawValue) * scaleDrawValue;
                 }
 
-                Vector2 singleLinePosition = positionDrawValue + offset + new Vector2(0, fontDrawValue.LineSpacing * fontSize * scaleDrawValue * i) - screenOffset;
+                Vector2 singleLinePosition = positionDrawValue + offset + new Vector2(0, fontDrawValue.LineSpacing * fontSizeDrawValue * scaleDrawValue * i) - screenOffset;
                 // Rounding to whole pixels keeps glyphs from blurring when sampled at fractional
                 // positions.
                 singleLinePosition = new Vector2((float)Math.Round(singleLinePosition.X), (float)Math.Round(singleLinePosition.Y));
@@ -212,10 +212,10 @@ namespace IndieEngine.Components.D2
                 {
                     // The shadow is drawn first at the same spot, so the main font is drawn over
                     // it.
-                    GraphicsModule.Get.SpriteBatch.DrawString(shadowFontDrawValue, singleLineDrawInstance, singleLinePosition, colorDrawValue, 0, Vector2.Zero, fontSize * scaleDrawValue * new Vector2(1, yScale), SpriteEffects.None, Depth);
+                    GraphicsModule.Get.SpriteBatch.DrawString(shadowFontDrawValue, singleLineDrawInstance, singleLinePosition, colorDrawValue, 0, Vector2.Zero, fontSizeDrawValue * scaleDrawValue * new Vector2(1, yScale), SpriteEffects.None, Depth);
                 }
 
-                GraphicsModule.Get.SpriteBatch.DrawString(fontDrawValue, singleLineDrawInstance, singleLinePosition, colorDrawValue, 0, Vector2.Zero, fontSize * scaleDrawValue * new Vector2(1, yScale), SpriteEffects.None, Depth);
+                GraphicsModule.Get.SpriteBatch.DrawString(fontDrawValue, singleLineDrawInstance, singleLinePosition, colorDrawValue, 0, Vector2.Zero, fontSizeDrawValue * scaleDrawValue * new Vector2(1, yScale), SpriteEffects.None, Depth);
                 previousNewLine = newLinesDrawValue[i];
 
             }
