@@ -63,6 +63,14 @@ namespace IndieEngine.Tests
             List<string> bars = root.Children.OfType<D2Group>().Where(g => !(g is D2Text))
                 .Select(g => ((D2Text)g.Children[0]).Text.ToString()).ToList();
             Assert.Equal(new[] { "Main thread:\n", "Update thread 1:\n", "Update thread 2:\n", "Update thread 3:\n" }, bars);
+
+            // Development text covers the times and bars while set, and gives them back once cleared.
+            DebugComponent.Get.DevelopmentText = "note";
+            TestGame.Frames(1);
+            DebugComponent.Get.DevelopmentText = "";
+            TestGame.Frames(1);
+            Assert.False(root.Children.OfType<D2Text>().Single(t => t.Text.ToString().StartsWith("FPS:")).IsHidden);
+            Assert.All(root.Children.OfType<D2Group>().Where(g => !(g is D2Text)), g => Assert.False(g.IsHidden));
         }
 
         [Fact]
@@ -253,6 +261,13 @@ namespace IndieEngine.Tests
             Assert.NotSame(camera, free);
             Assert.Equal(new Vector3(1, 2, 3), free.PosRotScaleComponent.Position);
             Assert.Equal(60, free.FieldOfView);
+
+            // G again gives the overlay back its times, without the camera readout.
+            TestGame.Press(Keys.T);
+            TestGame.Press(Keys.G);
+            Func<string, D2Text> overlayText = start => DebugComponent.Get.Root.Children.OfType<D2Text>().Single(t => t.Text.ToString().StartsWith(start));
+            Assert.True(overlayText("Position:").IsHidden);
+            Assert.False(overlayText("FPS:").IsHidden);
             TestGame.Reset();
         }
     }

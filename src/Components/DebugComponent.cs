@@ -187,8 +187,9 @@ namespace IndieEngine.Components
             if (DisplayCameraParameters)
             {
                 // The camera readout and development text take over the overlay by hiding the
-                // stats columns.
+                // stats columns, and give it back once they are off.
                 names.IsHidden = values.IsHidden = true;
+                cameraParameters.IsHidden = false;
 
                 cameraParameters.Text.Clear();
                 cameraParameters.Text.Append("Position: ");
@@ -205,6 +206,11 @@ namespace IndieEngine.Components
                 cameraParameters.Text.Concat(GraphicsModule.Get.GetActiveCamera().PosRotScaleComponent.Rotation.Z);
                 cameraParameters.ProcessText();
             }
+            else
+            {
+                names.IsHidden = values.IsHidden = false;
+                cameraParameters.IsHidden = true;
+            }
 
             if (developmentText.Text.Length > 0)
             {
@@ -213,6 +219,13 @@ namespace IndieEngine.Components
                 for (int i = 0; i < 4; i++)
                 {
                     profilerGroups[i].IsHidden = true;
+                }
+            }
+            else
+            {
+                for (int i = 0; i < 4; i++)
+                {
+                    profilerGroups[i].IsHidden = false;
                 }
             }
         }
