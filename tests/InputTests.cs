@@ -223,6 +223,16 @@ namespace IndieEngine.Tests
             TestGame.MoveMouse(200, 600, ButtonState.Pressed);
             TestGame.Frames(1);
             Assert.Equal("options", menu.LastAction);
+
+            // With every option removed from under the mouse, a click there accepts nothing.
+            TestGame.MoveMouse(200, 240, ButtonState.Released);
+            TestGame.Frames(1);
+            menu.RemoveOption(0);
+            menu.RemoveOption(1);
+            menu.RemoveOption(2);
+            TestGame.MoveMouse(200, 240, ButtonState.Pressed);
+            TestGame.Frames(1);
+            Assert.Equal("options", menu.LastAction);
         }
     }
 }

@@ -244,9 +244,11 @@ namespace IndieEngine.Components {
         }
         public void RemoveFromTraversionList(D2Element element) {
             if (selectedItem != -1) {
-	            if (element == traversionList[selectedItem])
+	            // The hovered item is the selected one, so removing it ends the hover too.
+	            if (element == traversionList[selectedItem]) {
 	                selectedItem = -1;
-	            else
+	                IsHoveringItem = false;
+	            } else
 	            if (selectedItem > traversionList.IndexOf(element))
 	                selectedItem--;
             }
