@@ -357,8 +357,12 @@ namespace IndieEngine.Components {
 
         public void LoadElementsFromFile(string filePath)
         {
-            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None);
-			XDocument xDocument = XDocument.Load(XmlReader.Create(fs, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, IgnoreWhitespace = true }));
+            // The file is closed once read, so an element that fails to load leaves it unlocked.
+            XDocument xDocument;
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                xDocument = XDocument.Load(XmlReader.Create(fs, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, IgnoreWhitespace = true }));
+            }
 			foreach (XAttribute attribute in xDocument.Root.Attributes())
             {
                 if (attribute.Name.ToString().Equals("scrollingSpeedFactor"))
@@ -369,8 +373,6 @@ namespace IndieEngine.Components {
             // loading a second file adds to the elements already there.
             foreach (XElement child in xDocument.Root.Elements())
                 ProcessElement(child, Root);
-			
-			fs.Close();
         }
 		
 		public static D2Component LoadElementsFromFile(string filePath, GameObject gameObject, bool isUIComponent) {
@@ -421,8 +423,12 @@ namespace IndieEngine.Components {
         }
 		
 		public void LoadAnimationsFromFile(string filePath) {
-            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None);
-			XDocument xDocument = XDocument.Load(XmlReader.Create(fs, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, IgnoreWhitespace = true }));
+            // The file is closed once read, so an animation that fails to load leaves it unlocked.
+            XDocument xDocument;
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                xDocument = XDocument.Load(XmlReader.Create(fs, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, IgnoreWhitespace = true }));
+            }
 			// Only the named animations are cleared; existing sets are kept and the sets in the
 			// file are appended to them.
 			animations.Clear();
@@ -446,7 +452,6 @@ namespace IndieEngine.Components {
 				}
 				
 			}
-			fs.Close();
 		}
 	}
 }
