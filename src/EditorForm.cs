@@ -225,6 +225,7 @@ namespace IndieEngine
 
             ReadElements();
             ReadAnimationSets();
+            ReadAnimations();
 
             // Root is centred in the viewport only when the first child is under 500 wide;
             // otherwise it stays where the file put it.
@@ -378,6 +379,11 @@ namespace IndieEngine
         private void ReadAnimationSetMembers()
         {
             animationSetMembersComboBox.Items.Clear();
+            // With no set selected, the members list stays empty.
+            if (animationSetsComboBox.SelectedIndex == -1)
+            {
+                return;
+            }
             foreach (D2Animation d2Animation in d2GameComponent.AnimationSets[d2GameComponent.AnimationSets.Keys.ToArray()[animationSetsComboBox.SelectedIndex]])
             {
                 animationSetMembersComboBox.Items.Add(d2Animation.Name);
@@ -388,6 +394,12 @@ namespace IndieEngine
 
         private void newAnimationSetButton_Click(object sender, EventArgs e)
         {
+            if (d2GameComponent.AnimationSets.ContainsKey(newAnimationSetNameTextBox.Text))
+            {
+                MessageBox.Show("An animation set with the same name already exists.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
             d2GameComponent.AnimationSets.Add(newAnimationSetNameTextBox.Text, new List<D2Animation>());
             ReadAnimationSets();
         }
@@ -560,6 +572,11 @@ namespace IndieEngine
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 ElementsFileName = saveFileDialog1.FileName;
+                // As when a file is opened, the previous asset is taken out of the game first.
+                if (editedAsset != null)
+                {
+                    IndieGame.Get.RemoveGameObject(editedAsset);
+                }
                 editedAsset = new GameObject();
 
                 d2GameComponent = new D2Component(editedAsset,false);
@@ -589,9 +606,14 @@ namespace IndieEngine
                 string imageName = Path.GetFileNameWithoutExtension(imageFullPath);
                 
                 // This builds the content-relative asset name with the host's directory separator,
-                // so .../Content/Sprites/hero.png becomes Sprites/hero. The path must contain a
-                // Content folder, and the search is case-sensitive.
+                // so .../Content/Sprites/hero.png becomes Sprites/hero. An image outside a Content
+                // folder has no such name and is refused; the search is case-sensitive.
                 string contentFolder = Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar;
+                if (imageFullPath.IndexOf(contentFolder) == -1)
+                {
+                    MessageBox.Show("Pick an image inside a Content folder.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
                 string texturePath = openFileDialog1.FileName.Substring(imageFullPath.IndexOf(contentFolder) + contentFolder.Length);
                 texturePath = texturePath.Substring(0,texturePath.Length-".png".Length);
                 
@@ -606,9 +628,10 @@ namespace IndieEngine
                 }
                 catch(ContentLoadException ex)
                 {
-                    FileStream stream = new FileStream(imageFullPath, FileMode.Open, FileAccess.Read, FileShare.None);
-                    texture = Texture2D.FromStream(GraphicsModule.Get.GraphicsDevice, stream);
-                    stream.Close();
+                    using (FileStream stream = new FileStream(imageFullPath, FileMode.Open, FileAccess.Read, FileShare.None))
+                    {
+                        texture = Texture2D.FromStream(GraphicsModule.Get.GraphicsDevice, stream);
+                    }
                 }
 
                 D2Image d2Image = new D2Image(parent, texture);
@@ -632,7 +655,7 @@ namespace IndieEngine
                 d2Image.Name = imageName;
                 d2Image.Position = GraphicsModule.Get.D2CameraOffset;
                 ReadElements();
-                elementsComboBox.SelectedIndex = elementsComboBox.Items.Count - 1;
+                elementsComboBox.SelectedIndex = elements.IndexOf(d2Image);
             }
         }
 
@@ -874,7 +897,7 @@ namespace IndieEngine
             D2Group group = new D2Group(parent);
             group.Name = name;
             ReadElements();
-            elementsComboBox.SelectedIndex = elementsComboBox.Items.Count - 1;
+            elementsComboBox.SelectedIndex = elements.IndexOf(group);
         }
 
         private void newD2Text_Click(object sender, EventArgs e)
@@ -891,7 +914,7 @@ namespace IndieEngine
             d2Text.Name = name;
             d2Text.SetText(name);
             ReadElements();
-            elementsComboBox.SelectedIndex = elementsComboBox.Items.Count - 1;
+            elementsComboBox.SelectedIndex = elements.IndexOf(d2Text);
         }
 
 

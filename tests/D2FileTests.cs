@@ -121,10 +121,31 @@ namespace IndieEngine.Tests
                 editor.AnimationsFileName = animations;
                 editor.LoadAnimations();
 
-                Func<string, string[]> items = name => ((ComboBox)typeof(EditorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor)).Items.Cast<string>().ToArray();
+                Func<string, Control> control = name => (Control)typeof(EditorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+                Func<string, string[]> items = name => ((ComboBox)control(name)).Items.Cast<string>().ToArray();
+                Action<string> click = name => typeof(EditorForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { null, EventArgs.Empty });
                 Assert.Equal(new[] { "Root", "image", "group", "text" }, items("elementsComboBox"));
                 Assert.Equal(new[] { "intro" }, items("animationSetsComboBox"));
                 Assert.Equal(new[] { "move" }, items("animationsComboBox"));
+
+                // A set named as one that exists is refused with a message, closed here.
+                control("newAnimationSetNameTextBox").Text = "intro";
+                Timer closer = new Timer { Interval = 200 };
+                closer.Tick += (sender, e) => Application.OpenForms.Cast<Form>().Where(form => form != editor).ToList().ForEach(form => form.Close());
+                closer.Start();
+                click("newAnimationSetButton_Click");
+                closer.Stop();
+                Assert.Equal(new[] { "intro" }, items("animationSetsComboBox"));
+
+                // An animation is deleted with no set picked.
+                ((ComboBox)control("animationsComboBox")).SelectedIndex = 0;
+                click("deleteAnimationButton_Click");
+                Assert.Empty(items("animationsComboBox"));
+
+                // Another scene lists none of the animations of the one before.
+                editor.LoadAnimations();
+                editor.LoadD2GameComponent();
+                Assert.Empty(items("animationsComboBox"));
             }
             finally
             {
