@@ -78,8 +78,8 @@ namespace IndieEngine
             // assuming a zero-height ground plane for now.
             Plane perpendicularPlane = new Plane(Vector3.UnitZ, 0);
             // Intersects returns null when the ray is parallel to or points away from the z = 0
-            // plane; .Value then throws.
-            float distanceToHitPoint = mouseRay.Intersects(perpendicularPlane).Value;
+            // plane; the distance is then 0, which gives the ray's start on the near plane.
+            float distanceToHitPoint = mouseRay.Intersects(perpendicularPlane).GetValueOrDefault();
 
             Vector3 mouseDirectionToHitPoint = mouseRay.Position + mouseRay.Direction * distanceToHitPoint;
             return mouseDirectionToHitPoint;

@@ -72,6 +72,12 @@ namespace IndieEngine.Tests
             AssertNear(Vector3.Zero, RenderTools.screenToWorld(new Vector2(640, 360), graphics.ProjectionMatrix, graphics.ViewMatrix, graphics.GraphicsDevice));
             Vector3 right = RenderTools.screenToWorld(new Vector2(1280, 360), graphics.ProjectionMatrix, graphics.ViewMatrix, graphics.GraphicsDevice);
             Assert.Equal((float)Math.Tan(Math.PI / 6) * 10 * 1280 / 720, right.X, 2);
+
+            // Looking away from the ground, the cursor's point is the ray's start.
+            GraphicsModule.Get.GetActiveCamera().PosRotScaleComponent.Rotation = new Vector3((float)Math.PI, 0, 0);
+            TestGame.Frames(1);
+            ray = RenderTools.CalculateCursorRay(new Vector2(640, 360), graphics.ProjectionMatrix, graphics.ViewMatrix, graphics.GraphicsDevice);
+            AssertNear(ray.Position, RenderTools.screenToWorld(new Vector2(640, 360), graphics.ProjectionMatrix, graphics.ViewMatrix, graphics.GraphicsDevice));
             TestGame.Reset();
         }
 
