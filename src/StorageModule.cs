@@ -27,8 +27,8 @@ namespace IndieEngine
         private bool storageDisabled;
         private bool useCommonFile;
         /// <summary>
-        /// Set after BeginShowSelector is called and cleared by the selector callback;
-        /// CheckStorageDevice polls it to wait for the user's choice.
+        /// Set before BeginShowSelector is called and cleared by the selector callback, which may
+        /// run before the call returns; CheckStorageDevice polls it to wait for the user's choice.
         /// </summary>
         private bool callbackPending;
 
@@ -172,11 +172,13 @@ namespace IndieEngine
             if (!storageDisabled &&
                 (storageDevice == null || !storageDevice.IsConnected || forceSelector))
             {
+                // The old device is dropped, so the loop below waits for the new choice.
+                storageDevice = null;
                 chooseDevice();
             }
 
             // Blocks the worker thread until the selector callback stores a device. If
-            // BeginShowSelector threw, callbackPending stays false and the loop ends at once.
+            // BeginShowSelector threw, callbackPending is false again and the loop ends at once.
             while (storageDevice == null && callbackPending)
             {
                 Thread.Sleep(1);
@@ -249,30 +251,30 @@ namespace IndieEngine
                     container = OpenContainer(storageDevice, applicationName + "Saves");
                 }
 
-                // Create a new file.
-                if (!container.FileExists(path))
+                // Dispose the container at the end, to commit changes, even when writing throws.
+                using (container)
                 {
-                    // Create the file.
-                    Stream stream = container.CreateFile(path);
+                    // Create a new file.
+                    if (!container.FileExists(path))
+                    {
+                        // Create the file.
+                        Stream stream = container.CreateFile(path);
 
-                    // Dispose the stream.
-                    stream.Close();
+                        // Dispose the stream.
+                        stream.Close();
+                    }
+
+                    // The file is created first when missing because FileMode.Truncate needs an
+                    // existing file.
+                    if (container.FileExists(path))
+                    {
+                        // Close the file at the end, even when the data can't be written.
+                        using (Stream stream = container.OpenFile(path, FileMode.Truncate, FileAccess.Write, FileShare.None))
+                        {
+                            storageData.StoreToStream(stream);
+                        }
+                    }
                 }
-
-                // The file is created first when missing because FileMode.Truncate needs an
-                // existing file.
-                if (container.FileExists(path))
-                {
-                    Stream stream = container.OpenFile(path, FileMode.Truncate, FileAccess.Write, FileShare.None);
-
-                    storageData.StoreToStream(stream);
-
-                    // Close the file.
-                    stream.Close();
-                }
-
-                // Dispose the container, to commit changes.
-                container.Dispose();
             }
             catch (Exception e)
             {
@@ -315,19 +317,19 @@ namespace IndieEngine
 
                 string path = GetFilePath();
 
-                // Check to see whether the save exists.
-                if (container.FileExists(path))
+                // Dispose the container at the end, even when reading throws.
+                using (container)
                 {
-                    Stream stream = container.OpenFile(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-
-                    storageData.LoadFromStream(stream);
-
-                    // Close the file.
-                    stream.Close();
+                    // Check to see whether the save exists.
+                    if (container.FileExists(path))
+                    {
+                        // Close the file at the end, even when it can't be read.
+                        using (Stream stream = container.OpenFile(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        {
+                            storageData.LoadFromStream(stream);
+                        }
+                    }
                 }
-
-                // Dispose the container.
-                container.Dispose();
             }
             catch (Exception e)
             {
@@ -368,12 +370,13 @@ namespace IndieEngine
         {
             try
             {
-                StorageDevice.BeginShowSelector(deviceSelectorCallback, null);
-
                 callbackPending = true;
+
+                StorageDevice.BeginShowSelector(deviceSelectorCallback, null);
             }
             catch (Exception e)
             {
+                callbackPending = false;
             } 
         }
 
