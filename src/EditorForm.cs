@@ -861,7 +861,7 @@ namespace IndieEngine
         {
             bool parentRoot;
             // Yes always attaches to Root, and so does No when nothing is selected. Otherwise the
-            // selected element must be a D2Group, or the cast throws.
+            // selected element is the parent; images and texts are D2Groups too.
             if (MessageBox.Show("Attach to root element?", "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
             {
                 parentRoot = true;
