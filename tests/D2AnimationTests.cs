@@ -7,7 +7,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Job 9: key-frame animations of D2 elements, played by their D2Component in the frame.
+    /// Key-frame animations of D2 elements, played by their D2Component in the frame.
     /// </summary>
     public class D2AnimationTests
     {

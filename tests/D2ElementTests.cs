@@ -9,7 +9,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Job 7: D2 elements laid out and drawn in the frame.
+    /// D2 elements laid out and drawn in the frame.
     /// </summary>
     public class D2ElementTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Jobs 8 and 11: element (.xmlc) and animation (.xmla) files, and the editor opening them.
+    /// Element (.xmlc) and animation (.xmla) files, and the editor opening them.
     /// </summary>
     public class D2FileTests : IDisposable
     {

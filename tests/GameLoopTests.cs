@@ -11,7 +11,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Jobs 1, 2 and 4: the game's frame, its objects and the debug keys, through IndieGame itself.
+    /// The game's frame, its objects and the debug keys, through IndieGame itself.
     /// </summary>
     public class GameLoopTests
     {

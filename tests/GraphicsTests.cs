@@ -9,7 +9,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Jobs 16, 17 and 19: cameras and drawables in GraphicsModule, the 3D helpers and the fonts.
+    /// Cameras and drawables in GraphicsModule, the 3D helpers and the fonts.
     /// </summary>
     public class GraphicsTests
     {

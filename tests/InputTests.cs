@@ -10,7 +10,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Jobs 6 and 10: controller actions on states a test builds, joining, mouse steering and menus.
+    /// Controller actions on states a test builds, joining, mouse steering and menus.
     /// </summary>
     public class InputTests
     {

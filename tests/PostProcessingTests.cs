@@ -7,7 +7,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Job 15: bloom and the distortion pass with its letterbox bars, in GraphicsModule's frame.
+    /// Bloom and the distortion pass with its letterbox bars, in GraphicsModule's frame.
     /// </summary>
     public class PostProcessingTests
     {

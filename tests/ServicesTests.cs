@@ -11,7 +11,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Jobs 12, 13, 14 and 18: save data, music, sound and the platform, on the stand-in's devices.
+    /// Save data, music, sound and the platform, on the stand-in's devices.
     /// </summary>
     public class ServicesTests
     {

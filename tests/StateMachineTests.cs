@@ -6,7 +6,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Job 5: a state machine run by the game's frame.
+    /// A state machine run by the game's frame.
     /// </summary>
     public class StateMachineTests
     {

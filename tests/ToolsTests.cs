@@ -9,7 +9,7 @@ using Xunit;
 namespace IndieEngine.Tests
 {
     /// <summary>
-    /// Job 20: CommonTools, Extensions, StringBuilderExtensions and the Profiler.
+    /// CommonTools, Extensions, StringBuilderExtensions and the Profiler.
     /// </summary>
     public class ToolsTests
     {
