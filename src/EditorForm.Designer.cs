@@ -34,11 +34,11 @@ namespace IndieEngine
             this.playAnimationSetButton = new System.Windows.Forms.Button();
             this.positionKeyXText = new System.Windows.Forms.TextBox();
             this.rotationKeyText = new System.Windows.Forms.TextBox();
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
-            this.label3 = new System.Windows.Forms.Label();
-            this.label4 = new System.Windows.Forms.Label();
-            this.label5 = new System.Windows.Forms.Label();
+            this.positionLabel = new System.Windows.Forms.Label();
+            this.rotationLabel = new System.Windows.Forms.Label();
+            this.scaleLabel = new System.Windows.Forms.Label();
+            this.colorLabel = new System.Windows.Forms.Label();
+            this.alphaLabel = new System.Windows.Forms.Label();
             this.positionKeyYText = new System.Windows.Forms.TextBox();
             this.positionKeyZText = new System.Windows.Forms.TextBox();
             this.deleteKeyButton = new System.Windows.Forms.Button();
@@ -50,7 +50,7 @@ namespace IndieEngine
             this.newAnimationsFileButton = new System.Windows.Forms.Button();
             this.editD2ComponentButton = new System.Windows.Forms.Button();
             this.newD2GroupButton = new System.Windows.Forms.Button();
-            this.newD2Text = new System.Windows.Forms.Button();
+            this.newD2TextButton = new System.Windows.Forms.Button();
             this.alphaKeyText = new System.Windows.Forms.TextBox();
             this.deleteAnimationButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -79,7 +79,7 @@ namespace IndieEngine
             this.frameScrollBar.Size = new System.Drawing.Size(384, 17);
             this.frameScrollBar.TabIndex = 29;
             this.frameScrollBar.TabStop = true;
-            this.frameScrollBar.Scroll += new System.Windows.Forms.ScrollEventHandler(this.hScrollBar1_Scroll);
+            this.frameScrollBar.Scroll += new System.Windows.Forms.ScrollEventHandler(this.frameScrollBar_Scroll);
             // 
             // frameLabel
             // 
@@ -108,7 +108,7 @@ namespace IndieEngine
             this.saveButton.TabIndex = 7;
             this.saveButton.Text = "Save D2GameObject file";
             this.saveButton.UseVisualStyleBackColor = true;
-            this.saveButton.Click += new System.EventHandler(this.button1_Click);
+            this.saveButton.Click += new System.EventHandler(this.saveButton_Click);
             // 
             // animationSetsComboBox
             // 
@@ -137,7 +137,7 @@ namespace IndieEngine
             this.saveAnimationsButton.TabIndex = 11;
             this.saveAnimationsButton.Text = "Save animations file";
             this.saveAnimationsButton.UseVisualStyleBackColor = true;
-            this.saveAnimationsButton.Click += new System.EventHandler(this.button1_Click_1);
+            this.saveAnimationsButton.Click += new System.EventHandler(this.saveAnimationsButton_Click);
             // 
             // newAnimationSetButton
             // 
@@ -224,50 +224,50 @@ namespace IndieEngine
             this.rotationKeyText.TabIndex = 33;
             this.rotationKeyText.TextChanged += new System.EventHandler(this.rotationKeyText_TextChanged);
             // 
-            // label1
+            // positionLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(398, 567);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(44, 13);
-            this.label1.TabIndex = 25;
-            this.label1.Text = "Position";
+            this.positionLabel.AutoSize = true;
+            this.positionLabel.Location = new System.Drawing.Point(398, 567);
+            this.positionLabel.Name = "positionLabel";
+            this.positionLabel.Size = new System.Drawing.Size(44, 13);
+            this.positionLabel.TabIndex = 25;
+            this.positionLabel.Text = "Position";
             // 
-            // label2
+            // rotationLabel
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(398, 593);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(47, 13);
-            this.label2.TabIndex = 26;
-            this.label2.Text = "Rotation";
+            this.rotationLabel.AutoSize = true;
+            this.rotationLabel.Location = new System.Drawing.Point(398, 593);
+            this.rotationLabel.Name = "rotationLabel";
+            this.rotationLabel.Size = new System.Drawing.Size(47, 13);
+            this.rotationLabel.TabIndex = 26;
+            this.rotationLabel.Text = "Rotation";
             // 
-            // label3
+            // scaleLabel
             // 
-            this.label3.AutoSize = true;
-            this.label3.Location = new System.Drawing.Point(398, 619);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(34, 13);
-            this.label3.TabIndex = 27;
-            this.label3.Text = "Scale";
+            this.scaleLabel.AutoSize = true;
+            this.scaleLabel.Location = new System.Drawing.Point(398, 619);
+            this.scaleLabel.Name = "scaleLabel";
+            this.scaleLabel.Size = new System.Drawing.Size(34, 13);
+            this.scaleLabel.TabIndex = 27;
+            this.scaleLabel.Text = "Scale";
             // 
-            // label4
+            // colorLabel
             // 
-            this.label4.AutoSize = true;
-            this.label4.Location = new System.Drawing.Point(398, 645);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(31, 13);
-            this.label4.TabIndex = 28;
-            this.label4.Text = "Color";
+            this.colorLabel.AutoSize = true;
+            this.colorLabel.Location = new System.Drawing.Point(398, 645);
+            this.colorLabel.Name = "colorLabel";
+            this.colorLabel.Size = new System.Drawing.Size(31, 13);
+            this.colorLabel.TabIndex = 28;
+            this.colorLabel.Text = "Color";
             // 
-            // label5
+            // alphaLabel
             // 
-            this.label5.AutoSize = true;
-            this.label5.Location = new System.Drawing.Point(398, 671);
-            this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(34, 13);
-            this.label5.TabIndex = 0;
-            this.label5.Text = "Alpha";
+            this.alphaLabel.AutoSize = true;
+            this.alphaLabel.Location = new System.Drawing.Point(398, 671);
+            this.alphaLabel.Name = "alphaLabel";
+            this.alphaLabel.Size = new System.Drawing.Size(34, 13);
+            this.alphaLabel.TabIndex = 0;
+            this.alphaLabel.Text = "Alpha";
             // 
             // positionKeyYText
             // 
@@ -323,7 +323,7 @@ namespace IndieEngine
             this.deleteButton.TabIndex = 35;
             this.deleteButton.Text = "Delete selected item";
             this.deleteButton.UseVisualStyleBackColor = true;
-            this.deleteButton.Click += new System.EventHandler(this.deleteButton_Click_1);
+            this.deleteButton.Click += new System.EventHandler(this.deleteButton_Click);
             // 
             // loadBackgroundButton
             // 
@@ -376,15 +376,15 @@ namespace IndieEngine
             this.newD2GroupButton.UseVisualStyleBackColor = true;
             this.newD2GroupButton.Click += new System.EventHandler(this.newD2GroupButton_Click);
             // 
-            // newD2Text
+            // newD2TextButton
             // 
-            this.newD2Text.Location = new System.Drawing.Point(421, 151);
-            this.newD2Text.Name = "newD2Text";
-            this.newD2Text.Size = new System.Drawing.Size(144, 21);
-            this.newD2Text.TabIndex = 41;
-            this.newD2Text.Text = "New D2Text...";
-            this.newD2Text.UseVisualStyleBackColor = true;
-            this.newD2Text.Click += new System.EventHandler(this.newD2Text_Click);
+            this.newD2TextButton.Location = new System.Drawing.Point(421, 151);
+            this.newD2TextButton.Name = "newD2TextButton";
+            this.newD2TextButton.Size = new System.Drawing.Size(144, 21);
+            this.newD2TextButton.TabIndex = 41;
+            this.newD2TextButton.Text = "New D2Text...";
+            this.newD2TextButton.UseVisualStyleBackColor = true;
+            this.newD2TextButton.Click += new System.EventHandler(this.newD2TextButton_Click);
             // 
             // alphaKeyText
             // 
@@ -411,7 +411,7 @@ namespace IndieEngine
             this.ClientSize = new System.Drawing.Size(578, 770);
             this.Controls.Add(this.deleteAnimationButton);
             this.Controls.Add(this.alphaKeyText);
-            this.Controls.Add(this.newD2Text);
+            this.Controls.Add(this.newD2TextButton);
             this.Controls.Add(this.newD2GroupButton);
             this.Controls.Add(this.editD2ComponentButton);
             this.Controls.Add(this.newAnimationsFileButton);
@@ -423,11 +423,11 @@ namespace IndieEngine
             this.Controls.Add(this.deleteKeyButton);
             this.Controls.Add(this.positionKeyZText);
             this.Controls.Add(this.positionKeyYText);
-            this.Controls.Add(this.label5);
-            this.Controls.Add(this.label4);
-            this.Controls.Add(this.label3);
-            this.Controls.Add(this.label2);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.alphaLabel);
+            this.Controls.Add(this.colorLabel);
+            this.Controls.Add(this.scaleLabel);
+            this.Controls.Add(this.rotationLabel);
+            this.Controls.Add(this.positionLabel);
             this.Controls.Add(this.rotationKeyText);
             this.Controls.Add(this.positionKeyXText);
             this.Controls.Add(this.playAnimationSetButton);
@@ -474,11 +474,11 @@ namespace IndieEngine
         private System.Windows.Forms.Button playAnimationSetButton;
         private System.Windows.Forms.TextBox positionKeyXText;
         private System.Windows.Forms.TextBox rotationKeyText;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Label label2;
-        private System.Windows.Forms.Label label3;
-        private System.Windows.Forms.Label label4;
-        private System.Windows.Forms.Label label5;
+        private System.Windows.Forms.Label positionLabel;
+        private System.Windows.Forms.Label rotationLabel;
+        private System.Windows.Forms.Label scaleLabel;
+        private System.Windows.Forms.Label colorLabel;
+        private System.Windows.Forms.Label alphaLabel;
         private System.Windows.Forms.TextBox positionKeyYText;
         private System.Windows.Forms.TextBox positionKeyZText;
         private System.Windows.Forms.Button deleteKeyButton;
@@ -490,7 +490,7 @@ namespace IndieEngine
         private System.Windows.Forms.Button newAnimationsFileButton;
         private System.Windows.Forms.Button editD2ComponentButton;
         private System.Windows.Forms.Button newD2GroupButton;
-        private System.Windows.Forms.Button newD2Text;
+        private System.Windows.Forms.Button newD2TextButton;
         private System.Windows.Forms.TextBox alphaKeyText;
         private System.Windows.Forms.Button deleteAnimationButton;
     }

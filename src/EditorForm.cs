@@ -116,24 +116,24 @@ namespace IndieEngine
 
             System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 
-            XmlNode docNode = doc.CreateNode(XmlNodeType.XmlDeclaration, "", "");
+            XmlNode declarationNode = doc.CreateNode(XmlNodeType.XmlDeclaration, "", "");
 
-            doc.AppendChild(docNode);
+            doc.AppendChild(declarationNode);
 
 
 
             //Create the root element
 
-            XmlNode productsNode = doc.CreateElement("", "root", "");
+            XmlNode rootNode = doc.CreateElement("", "root", "");
 
-            doc.AppendChild(productsNode);
+            doc.AppendChild(rootNode);
 
-            System.Xml.XmlElement productChild = doc.CreateElement("Settings");
-            productsNode.AppendChild(productChild);
+            System.Xml.XmlElement settingsElement = doc.CreateElement("Settings");
+            rootNode.AppendChild(settingsElement);
 
-            XmlAttribute nameAttr = doc.CreateAttribute("defaultDirectory");
-            nameAttr.Value = defaultDirectory;
-            productChild.Attributes.Append(nameAttr);
+            XmlAttribute defaultDirectoryAttribute = doc.CreateAttribute("defaultDirectory");
+            defaultDirectoryAttribute.Value = defaultDirectory;
+            settingsElement.Attributes.Append(defaultDirectoryAttribute);
 
             // Windows file names ignore case, so this is the settings.xml that the constructor
             // reads.
@@ -262,7 +262,7 @@ namespace IndieEngine
         
 
 
-        private void hScrollBar1_Scroll(object sender, ScrollEventArgs e)
+        private void frameScrollBar_Scroll(object sender, ScrollEventArgs e)
         {
             // Twenty scroll units make one second: value 30 gives 1.5 s, which is passed on below
             // as a 1500 ms TimeSpan.
@@ -343,12 +343,12 @@ namespace IndieEngine
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void saveButton_Click(object sender, EventArgs e)
         {
             d2GameComponent.StoreElementsToFile(ElementsFileName);
         }
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void saveAnimationsButton_Click(object sender, EventArgs e)
         {
             d2GameComponent.SaveAnimationsToFile(AnimationsFileName);
         }
@@ -659,7 +659,7 @@ namespace IndieEngine
             }
         }
 
-        private void deleteButton_Click_1(object sender, EventArgs e)
+        private void deleteButton_Click(object sender, EventArgs e)
         {
             if (elementsComboBox.SelectedIndex == -1)
             {
@@ -900,7 +900,7 @@ namespace IndieEngine
             elementsComboBox.SelectedIndex = elements.IndexOf(group);
         }
 
-        private void newD2Text_Click(object sender, EventArgs e)
+        private void newD2TextButton_Click(object sender, EventArgs e)
         {
             string name = "";
             if (StringInputBox("New D2Group", "Name:", ref name) == DialogResult.Cancel)
