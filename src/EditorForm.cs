@@ -296,17 +296,16 @@ namespace IndieEngine
             {
                 return;
             }
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < (int)D2Key.KeyType.NumKeyTypes; ++i)
             {
-                // Relies on the numeric order of D2Key.KeyType: 0 fills the position boxes, 3 the
-                // alpha box and 4 the rotation box, and the other values are not shown. Reordering
-                // the enum puts keys in the wrong boxes.
-                if ((i == 0 || i == 3 || i == 4))
+                // Position keys fill the position boxes, alpha and rotation keys their own box;
+                // the other key types are not shown.
+                if ((i == (int)D2Key.KeyType.Position || i == (int)D2Key.KeyType.Alpha || i == (int)D2Key.KeyType.Rotation))
                 {
                     bool keyExists;
                     D2Key d2Key = selectedAnimation.FindKey((D2Key.KeyType)i, scrollBarTime, out keyExists);
 
-                    if (i == 0)
+                    if (i == (int)D2Key.KeyType.Position)
                     {
                         // Assigning Text raises the TextChanged handlers, so showing an existing
                         // key stores it again through setKey with the same value. An empty box
@@ -316,11 +315,11 @@ namespace IndieEngine
                         positionKeyYText.Text = keyExists ? d2Key.data.Y.ToString() : "";
                         positionKeyZText.Text = keyExists ? d2Key.data.Z.ToString() : "";
                     }
-                    if (i == 4)
+                    if (i == (int)D2Key.KeyType.Rotation)
                     {
                         rotationKeyText.Text = keyExists ? d2Key.data.X.ToString() : "";
                     }
-                    if (i == 3)
+                    if (i == (int)D2Key.KeyType.Alpha)
                     {
                         alphaKeyText.Text = keyExists ? d2Key.data.X.ToString() : "";
                     }

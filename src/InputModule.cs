@@ -98,7 +98,7 @@ namespace IndieEngine
             Controller.DeclareGameAction(JoinGameActionID);
 
             Controller.AddControlEntry(JoinGameActionID, (int)Controller.ControlKey.Keyboard + (int)Keys.P);
-            Controller.AddControlEntry(JoinGameActionID, 0);
+            Controller.AddControlEntry(JoinGameActionID, (int)Controller.ControlKey.PadA);
             Controller.AddControlEntry(JoinGameActionID, (int)Controller.ControlKey.Keyboard + (int)Keys.Enter);
 
             Controller.DeclareGameAction(PauseGameActionID);
@@ -402,12 +402,12 @@ namespace IndieEngine
                 if (PlatformModule.IsPC)
                 {
                     instance.mainPlayerIndex = PlayerIndex.One;
-                    instance.mainController = controllers[4];
+                    instance.mainController = controllers[(int)Controller.ControllerType.Keyboard];
                 }
                 else
                 {
                     instance.mainPlayerIndex = PlayerIndex.One;
-                    instance.mainController = controllers[0];
+                    instance.mainController = controllers[(int)Controller.ControllerType.Pad1];
                 }
             }
         }

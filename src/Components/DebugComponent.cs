@@ -73,12 +73,12 @@ namespace IndieEngine.Components
 
         public bool DisplayCameraParameters { get; set; }
 
-        private D2Text[] profilerCaptions = new D2Text[4];
-        private D2Image[] profilerMaxImages = new D2Image[4];
-        private D2Image[] profilerUsageImages = new D2Image[4];
-        private D2Group[] profilerGroups = new D2Group[4];
+        private D2Text[] profilerCaptions = new D2Text[Profiler.NumProfilers];
+        private D2Image[] profilerMaxImages = new D2Image[Profiler.NumProfilers];
+        private D2Image[] profilerUsageImages = new D2Image[Profiler.NumProfilers];
+        private D2Group[] profilerGroups = new D2Group[Profiler.NumProfilers];
         private float[] lastFrames = new float[NumFramesForFPS];
-        private bool[] profilerHidden = new bool[4];
+        private bool[] profilerHidden = new bool[Profiler.NumProfilers];
 
         public DebugComponent(GameObject owner)
             : base(owner, true)
@@ -119,7 +119,7 @@ namespace IndieEngine.Components
 
             // Profiler views.
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Profiler.NumProfilers; i++)
             {
                 D2Group profilerGroup = profilerGroups[i] = new D2Group(Root);
                 // Each of the four thread bars sits 80 pixels below the one before.
@@ -216,14 +216,14 @@ namespace IndieEngine.Components
             {
                 names.IsHidden = values.IsHidden = true;
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < Profiler.NumProfilers; i++)
                 {
                     profilerGroups[i].IsHidden = true;
                 }
             }
             else
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < Profiler.NumProfilers; i++)
                 {
                     profilerGroups[i].IsHidden = false;
                 }
@@ -267,7 +267,7 @@ namespace IndieEngine.Components
                 return;
             }
             
-            for (int t = 0; t < 4; t++)
+            for (int t = 0; t < Profiler.NumProfilers; t++)
             {
                 Profiler p = Profiler.GetProfiler(t);
 

@@ -68,14 +68,14 @@ namespace IndieEngine.Components
             D2Animation selectedAnimation = D2AnimationFactory.CreateBouncingSelectedAnimation();
             D2AnimationFactory.AddColorChangeSelectedAnimation(selectedAnimation);
             selectedAnimation.Target = newOption;
-            // Override slot 1 points the colour part of the animation at the text rather than the
-            // group, so only the label changes colour.
-            selectedAnimation.TargetOverrides[1] = optionText;
+            // The colour channel's override points that part of the animation at the text rather
+            // than the group, so only the label changes colour.
+            selectedAnimation.TargetOverrides[(int)D2Key.KeyType.Color] = optionText;
             newOption.SelectedAnimation = selectedAnimation;
 
             D2Animation deselectedAnimation = D2AnimationFactory.CreateBouncingDeselectedAnimation();
             deselectedAnimation.Target = newOption;
-            deselectedAnimation.TargetOverrides[1] = optionText;
+            deselectedAnimation.TargetOverrides[(int)D2Key.KeyType.Color] = optionText;
             newOption.DeselectedAnimation = deselectedAnimation;
             // The colour step is added after the animation is assigned; it works on the same
             // object, so the order does not matter here.
