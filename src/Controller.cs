@@ -1193,9 +1193,9 @@ namespace IndieEngine
                     {
                         // Maps the cursor to -1..1 with Y flipped so up is positive: on an 800 x
                         // 600 viewport the point (600, 150) gives (0.5, 0.5).
-                        return new Vector2(((float)this.mouseState.X /
+                        return new Vector2((this.mouseState.X /
                             GraphicsModule.Get.ViewportSize.X - 0.5f) * 2,
-                            -((float)this.mouseState.Y /
+                            -(this.mouseState.Y /
                             GraphicsModule.Get.ViewportSize.Y - 0.5f) * 2);
                     }
                 case Controller.ControlKey.KeyboardWSAD:
@@ -1260,7 +1260,7 @@ namespace IndieEngine
                     // Pad1..Pad4 are declared in the same order as PlayerIndex.One..Four, so the
                     // enum value casts straight across; reordering ControllerType would send input
                     // to the wrong pad.
-                    playerIndex = (PlayerIndex)((int)this.controllerType);
+                    playerIndex = (PlayerIndex)this.controllerType;
                 }
                 else
                 {

@@ -738,7 +738,7 @@ namespace IndieEngine
                 d2Component = new D2Component(this, false);
                 d2Component.Root.Position = position;
 
-                D2Image d2Image = new D2Image(d2Component.Root, RenderTools.WhiteSquareTexture);
+                new D2Image(d2Component.Root, RenderTools.WhiteSquareTexture);
             }
 
             public override void Update(TimeSpan timeSpan)

@@ -245,9 +245,7 @@ namespace IndieEngine
                 return vector;
             }
 
-            Vector2 result = new Vector2(1, 0);
-
-            return result;
+            return new Vector2(1, 0);
         }
 
         /// <summary>

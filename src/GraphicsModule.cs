@@ -85,8 +85,7 @@ namespace IndieEngine
                     freeCamera.PosRotScaleComponent.Position = cameras[activeCameraIndex].PosRotScaleComponent.Position;
                     freeCamera.PosRotScaleComponent.Rotation = cameras[activeCameraIndex].PosRotScaleComponent.Rotation;
                     freeCamera.FieldOfView = cameras[activeCameraIndex].FieldOfView;
-                    int index = cameras.IndexOf(freeCamera);
-                    activeCameraIndex = index;
+                    activeCameraIndex = cameras.IndexOf(freeCamera);
                 }
             }
         }

@@ -169,8 +169,6 @@ namespace IndieEngine
         /// </summary>
         private void applyBloomDebug()
         {
-            GamePadState gamePadState = GamePad.GetState(MainPlayerIndex);
-
             if (keyboardState.IsKeyDown(Keys.D1))
             {
                 if (keyboardState.IsKeyDown(Keys.LeftShift))

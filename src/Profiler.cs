@@ -226,10 +226,9 @@ namespace IndieEngine
             double totalTime = 0;
             foreach (var item in results.Values)
             {
-                var entry = (double)item;
                 // Ticks to milliseconds: 30000 ticks at a frequency of 3000000 per second is 10
                 // ms.
-                totalTime += entry * 1000 / Stopwatch.Frequency;
+                totalTime += item * 1000 / Stopwatch.Frequency;
             }
             return totalTime;
         }
@@ -287,8 +286,7 @@ namespace IndieEngine
                 long oldMemory = allocatedMemory;
                 allocatedMemory = GC.GetTotalMemory(false);
 
-                long newMemory = allocatedMemory - oldMemory;
-                return newMemory;
+                return allocatedMemory - oldMemory;
             }
             else return 0;
         }
@@ -303,7 +301,7 @@ namespace IndieEngine
         {
             if (MemoryProfilingEnabled && !IndieGame.Get.IsLoading)
             {
-                long allocatedMemory = Profiler.CheckNewMemoryAllocation();
+                Profiler.CheckNewMemoryAllocation();
 
                 Profiler.CheckNewMemoryAllocation();
             }
@@ -314,7 +312,7 @@ namespace IndieEngine
         {
             if (MemoryProfilingEnabled && !IndieGame.Get.IsLoading)
             {
-                long allocatedMemory = Profiler.CheckNewMemoryAllocation();
+                Profiler.CheckNewMemoryAllocation();
 
                 Profiler.CheckNewMemoryAllocation();
             }

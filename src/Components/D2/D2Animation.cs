@@ -171,10 +171,9 @@ namespace IndieEngine.Components.D2
 						key.data = new Vector3(source.PositionModifier.X, source.PositionModifier.Y, 0);
 					if (channelIndex == (int)D2Key.KeyType.Color)
 					{
-						var col = source.ColorModifier;
 						// Colour channels stay unscaled 0 to 255, matching the byte casts in
 						// ApplyKeys.
-						key.data = new Vector3(col.R, source.ColorModifier.G, source.ColorModifier.B);
+						key.data = new Vector3(source.ColorModifier.R, source.ColorModifier.G, source.ColorModifier.B);
 					}
 					if (channelIndex == (int)D2Key.KeyType.Rotation)
 						key.data = new Vector3(source.RotationModifier, 0, 0);
@@ -279,7 +278,7 @@ namespace IndieEngine.Components.D2
 						targetElement.ColorModifier = new Color((byte)MathHelper.Lerp(firstKey.data.X, secondKey.data.X, interpolationValue),
 																(byte)MathHelper.Lerp(firstKey.data.Y, secondKey.data.Y, interpolationValue),
 																(byte)MathHelper.Lerp(firstKey.data.Z, secondKey.data.Z, interpolationValue),
-																(byte)targetElement.ColorModifier.A);
+																targetElement.ColorModifier.A);
 					} break;
 				case D2Key.KeyType.Rotation:
 					{

@@ -151,8 +151,7 @@ namespace IndieEngine.Components.D2
             float totalRotation = 0;
             if (parent != null)
                 totalRotation = parent.GetFinalRotation();
-            float finalRotation = totalRotation + rotation + RotationModifier;
-            return finalRotation;
+            return totalRotation + rotation + RotationModifier;
         }
 
         public float GetFinalDepth()
@@ -160,8 +159,7 @@ namespace IndieEngine.Components.D2
             float totalDepth = 0;
             if (parent != null)
                 totalDepth = parent.GetFinalDepth();
-            float finalDepth = totalDepth + Depth + DepthModifier;
-            return finalDepth;
+            return totalDepth + Depth + DepthModifier;
         }
 
         /// <summary>
@@ -215,7 +213,7 @@ namespace IndieEngine.Components.D2
                 // The root aligns against the live device viewport rather than the cached
                 // ViewportSize.
                 Viewport v = GraphicsModule.Get.GraphicsDevice.Viewport;
-                parentSize = new Vector2(v.Width, GraphicsModule.Get.GraphicsDevice.Viewport.Height);
+                parentSize = new Vector2(v.Width, v.Height);
                 parentScale = 1f;
                 parentRot = 0;
                 parentPivot = Vector2.Zero;
@@ -295,7 +293,7 @@ namespace IndieEngine.Components.D2
             Color c = GetFinalColor();
             // Premultiplies RGB by alpha for alpha-blended drawing. Example: (255,0,0,128) becomes
             // about (128,0,0,128).
-            colorDrawValue = new Color((int)c.R, (int)c.G, (int)c.B) * (c.A / 255f);
+            colorDrawValue = new Color(c.R, c.G, c.B) * (c.A / 255f);
             sizeDrawValue = Size;
             isHiddenDrawValue = isHidden;
             // Rotation is negated under a flip so the mirrored element turns the other way.
