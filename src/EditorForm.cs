@@ -370,7 +370,6 @@ namespace IndieEngine
 
         private void animationSetsComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            List<D2Animation> animationSet = d2GameComponent.AnimationSets[d2GameComponent.AnimationSets.Keys.ToArray()[animationSetsComboBox.SelectedIndex]];
             ReadAnimationSetMembers();
 
         }
