@@ -266,8 +266,8 @@ namespace IndieEngine.Components {
 
             if (element is D2Group)
             {
-                D2Group child = (D2Group)element;
-                foreach (D2Element c in child.Children)
+                D2Group group = (D2Group)element;
+                foreach (D2Element c in group.Children)
                 {
                     AddElementToDocument(c, xElement);
                 }

@@ -146,16 +146,16 @@ namespace IndieEngine.Components {
 
 					// enable quick scroll on long press
 					if (IsQuickScrollEnabled) {
-						float axisX = 0;
+						float axisValue = 0;
 						if (traversionAxis == TraversionAxis.Horizontal)
-							axisX = c.getFloat((int)MenuGameActionID.MoveX);
+							axisValue = c.getFloat((int)MenuGameActionID.MoveX);
 						if (traversionAxis == TraversionAxis.Vertical)
-							axisX = -c.getFloat((int)MenuGameActionID.MoveY);
+							axisValue = -c.getFloat((int)MenuGameActionID.MoveY);
 	
-	                    if (Math.Abs(axisX) < 0.5f)
-	                        axisX = 0;
+	                    if (Math.Abs(axisValue) < 0.5f)
+	                        axisValue = 0;
 
-	                    if (axisX != 0)
+	                    if (axisValue != 0)
 	                        quickScrollHoldingTime += timeSpan.TotalSecondsF();
 	                    else
 	                        quickScrollHoldingTime = 0;
@@ -163,7 +163,7 @@ namespace IndieEngine.Components {
 	                    if (quickScrollHoldingTime > quickScrollCooldownTime + quickScrollInitTime)
 	                    {
 	                        quickScrollHoldingTime -= quickScrollCooldownTime;
-	                        moveDelta = Math.Sign(axisX);
+	                        moveDelta = Math.Sign(axisValue);
                             playSelectionSound = false;
                         }
 					}
